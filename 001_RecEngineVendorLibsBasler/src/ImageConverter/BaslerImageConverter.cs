@@ -1,0 +1,31 @@
+using Basler.Pylon;
+
+namespace RecEngine.VendorLibs.Basler.ImageConverter;
+public static class BaslerImageConverter
+{
+    /// <summary>
+    /// Converts a raw sensor frame to packed RGB, three bytes per pixel; pixelType and
+    /// imageOrientation must be valid pylon enum values.
+    /// </summary>
+    public static byte[] DemosaicFrame(byte[] frame, int width, int height, int imageOrientation, int pixelType)
+    {
+
+        byte[] deBayeredBuffer = new byte[width * height * 3];
+
+        PixelDataConverter converter = new PixelDataConverter();
+
+        // Output is RGB order while the callers label the bytes as Bgr24.
+        converter.OutputPixelFormat = PixelType.RGB8packed;
+
+        converter.Convert(
+                deBayeredBuffer,
+                frame,
+                (PixelType)pixelType,
+                width,
+                height,
+                0,
+                (ImageOrientation)imageOrientation);
+
+        return deBayeredBuffer;
+    }
+}

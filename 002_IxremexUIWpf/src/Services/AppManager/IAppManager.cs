@@ -1,0 +1,7 @@
+namespace Ixremex.UI.Wpf.Services.AppManager
+{
+    interface IAppManager
+    {
+        void Shutdown();
+    }
+}

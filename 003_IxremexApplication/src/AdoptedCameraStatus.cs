@@ -1,0 +1,11 @@
+namespace Ixremex.Application
+{
+    /// <summary>
+    /// Tells whether an adopted camera is currently connected.
+    /// </summary>
+    public enum AdoptedCameraStatus
+    {
+        Plugged,
+        Unplugged
+    }
+}
