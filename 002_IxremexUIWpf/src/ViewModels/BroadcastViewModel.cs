@@ -1,4 +1,3 @@
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using Ixremex.Application.Stores.Decisions;
 using Ixremex.Infrastructure.DAL.Entities;
 using Ixremex.UI.Wpf.Abstraction;
