@@ -23,7 +23,6 @@ using System.Windows;
 using Ixremex.UI.Wpf.Services.GC;
 using Newtonsoft.Json;
 using Ixremex.Application.Helpers;
-using Ixremex.Infrastructure;
 using Array = System.Array;
 
 namespace Ixremex.UI.Wpf

@@ -16,10 +16,10 @@ public class QuestionPromptPresenter : BasePresenter<QuestionPrompt>
     /// Each call replaces the stored actions and the view model, so the buttons only ever run the
     /// actions of the latest prompt.
     /// </summary>
-    public void ShowDialog(string promptTitle, string message, Func<Task> positiveAction, Func<Task> negativeAction, bool showNegativeActionButton = true)
+    public void ShowDialog(string promptTitle, string message, Func<Task> action, Func<Task> no, bool showNegativeActionButton = true)
     {
-        _positiveAction = positiveAction;
-        _negativeAction = negativeAction;
+        _positiveAction = action;
+        _negativeAction = no;
         
         QuestionPromptViewModel = new QuestionPromptViewModel
         (

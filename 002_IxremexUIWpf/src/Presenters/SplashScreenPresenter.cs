@@ -21,8 +21,8 @@ internal sealed class SplashScreenPresenter : Abstraction.BasePresenter<SplashSc
     }
 
     /// <summary>
-    /// Any status other than NotFound, Ok, InvalidFormat or Tampered falls through to the "License
-    /// expired" text.
+    /// Any status other than NotFound, Active, Invalid or ViolationDetected falls through to the
+    /// "License expired" text.
     /// </summary>
     private SplashScreenViewModel GetViewModel()
     {
@@ -34,23 +34,23 @@ internal sealed class SplashScreenPresenter : Abstraction.BasePresenter<SplashSc
             return new SplashScreenViewModel(false, false, "", "", "License not found", "ver. 2.3.0");
         }
 
-        if (license.Item1 == LicenseManager.LicenseStatus.Ok)
+        if (license.Item1 == LicenseManager.LicenseStatus.Active)
         {
             // ExpiresAt is read as DateTime ticks and formatted as a short date in the current
-            // culture. The null-forgiving operators assume an Ok status always carries a payload.
+            // culture. The null-forgiving operators assume an Active status always carries a payload.
             return new SplashScreenViewModel(true, true, license.Item2?.Payload?.Issuer,
                 "This software is licensed for \n" + (license.Item2?.Payload?.EndUser ?? string.Empty).ToUpperInvariant(),
                 $"License expires on {new DateTime(license.Item2!.Payload!.ExpiresAt):d} UTC", "ver. 2.3.0");
         }
 
-        if (license.Item1 == LicenseManager.LicenseStatus.InvalidFormat)
+        if (license.Item1 == LicenseManager.LicenseStatus.Invalid)
         {
             return new SplashScreenViewModel(true, false, license.Item2?.Payload?.Issuer,
                 "This software is licensed for \n" + (license.Item2?.Payload?.EndUser ?? string.Empty).ToUpperInvariant(),
                 "License is invalid", "ver. 2.3.0");
         }
 
-        if (license.Item1 == LicenseManager.LicenseStatus.Tampered)
+        if (license.Item1 == LicenseManager.LicenseStatus.ViolationDetected)
         {
             return new SplashScreenViewModel(true, false, license.Item2?.Payload?.Issuer,
                 "This software is licensed for \n" + (license.Item2?.Payload?.EndUser ?? string.Empty).ToUpperInvariant(),

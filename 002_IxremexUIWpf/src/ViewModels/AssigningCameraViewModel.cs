@@ -237,7 +237,7 @@ public class AssigningCameraViewModel : INotifyPropertyChanged
                 new FrameHeightProperty((int)SelectedPreset.FrameHeight), true,
                 new PixelTypeProperty(CurrentPixelType), true)));
 
-            // Only Success refreshes the camera. CameraSupportWriteOnce and Error report a
+            // Only Success refreshes the camera. Failed and CameraConnectionFailed report a
             // failure, and any other result leaves the message set at the start.
             if(reasult == ApplySettingsToCameraResults.Success)
             {
@@ -270,7 +270,7 @@ public class AssigningCameraViewModel : INotifyPropertyChanged
                     ValidationMessage = "Failed to get info form the camera";
                 }
             }
-            if (reasult == ApplySettingsToCameraResults.CameraSupportWriteOnce || reasult == ApplySettingsToCameraResults.Error)
+            if (reasult == ApplySettingsToCameraResults.Failed || reasult == ApplySettingsToCameraResults.CameraConnectionFailed)
             {
                 ValidationMessage = "Failed to apply preset";
                 PresetAppliedToCamera = false;

@@ -38,7 +38,7 @@ namespace Ixremex.UI.Wpf.ViewModels
             // Builds one card per decision in the group. Each card gets three callbacks: the first
             // shows the placeholder with a transparent decision background, and the other two go
             // live using the decision's successful or unsuccessful background colour.
-            _decisionCards = decisionGroup.Decisions.Select(d => new Controls.Decisions.StreamControlDecisionCardModel(
+            _decisionCards = decisionGroup.Decisions.Select(d => new Ixremex.UI.Wpf.Controls.Decisions.StreamControlDecisionCardModel(
                 d.CallUnderReview,
                 d.OutcomeByTeamEnabled,
                 d.ConfirmedOutcome,

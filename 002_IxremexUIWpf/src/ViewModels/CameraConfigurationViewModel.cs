@@ -4,13 +4,10 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using Ixremex.UI.Wpf.Abstraction;
 using Ixremex.UI.Wpf.ViewModels.Shared;
-using Ixremex.Application.Cameras;
 using System.Windows.Media.Media3D;
 using RecEngine.Engine.Abstractions.Camera.Settings;
 using System;
 using LightInject;
-using Ixremex.UI.Wpf.AssignationDTO;
-using Ixremex.Infrastructure.DAL.DatabaseContext;
 using System.Security.Cryptography;
 
 namespace Ixremex.UI.Wpf.ViewModels

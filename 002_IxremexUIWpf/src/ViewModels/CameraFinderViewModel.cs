@@ -3,7 +3,6 @@ using RecEngine.Engine.Abstractions.Camera.Settings;
 using RecEngine.Engine.Abstractions.Camera.Settings.Properties;
 using Ixremex.Application.Services.VideoDeviceManager;
 using Ixremex.UI.Wpf.Abstraction;
-using Ixremex.UI.Wpf.ViewModels.Enums;
 using Ixremex.UI.Wpf.Views;
 using Ixremex.Application.DTO.VideoDeviceManager;
 using Ixremex.UI.Wpf.Controls.Cameras;
@@ -123,7 +122,7 @@ namespace Ixremex.UI.Wpf.ViewModels
             switch(result)
             {
                 case PropertyGetResult.Success: return string.Empty;
-                case PropertyGetResult.Failure: return "Connection failed - try to reconnect camera";
+                case PropertyGetResult.Failed: return "Connection failed - try to reconnect camera";
                 case PropertyGetResult.NotSupported: return "Unsupported camera model";
                 // Any other result value falls back to a generic message.
                 default: return "Error occured";

@@ -2,7 +2,6 @@ using LightInject;
 using RecEngine.Engine.Abstractions.Camera;
 using Ixremex.Application.Services.VideoDeviceManager;
 using Ixremex.Application.Stores.Cameras;
-using Ixremex.Application.Stores.Defaults;
 using Ixremex.UI.Wpf.Abstraction;
 using Ixremex.UI.Wpf.Features.ImageRotation;
 using System;

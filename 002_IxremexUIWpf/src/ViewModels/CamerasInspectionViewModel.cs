@@ -1,7 +1,7 @@
 using RecEngine.Engine.Abstractions.Camera;
 using Ixremex.Application.Services.VideoDeviceManager;
 using Ixremex.Application.Stores.Cameras;
-using Ixremex.Application.License;
+using LicenseManager = Ixremex.Application.License.LicenseManager;
 using Ixremex.Application.Providers;
 using Ixremex.UI.Wpf.Abstraction;
 using Ixremex.UI.Wpf.Controls.CamerasInspection;
@@ -97,7 +97,7 @@ public class CamerasInspectionViewModel : INotifyPropertyChanged
     
     private async Task LoadCamerasToInspect(object arg = null)
     {
-        // Only Expired, Invalid and LicenseMissing stop here, and any other status goes on to
+        // Only Expired, Invalid and NotFound stop here, and any other status goes on to
         // load. A stop keeps the previous card list and the previous CanStartMatch.
         var licenseStatus = LicenseManager.LoadLicense(CertProvider.GetPublicKey()).Item1;
 
@@ -109,7 +109,7 @@ public class CamerasInspectionViewModel : INotifyPropertyChanged
             case LicenseManager.LicenseStatus.Invalid:
                 WindowTitle = "Invalid license";
                 return;
-            case LicenseManager.LicenseStatus.LicenseMissing:
+            case LicenseManager.LicenseStatus.NotFound:
                 WindowTitle = "License not found";
                 return;
         }
@@ -141,16 +141,16 @@ public class CamerasInspectionViewModel : INotifyPropertyChanged
             var preset = camera.Camera.Preset;
             
             var cardModel = new CameraInspectionCardModel(
-                serialNumber: serialNumber,
+                connectId: serialNumber,
                 userDefinedName: userDefinedName,
                 interfaceType: interfaceType,
-                renmerelId: renmerelId,
+                model: renmerelId,
                 vendor: vendor,
-                fps: fps,
-                frameWidth: frameWidth,
-                frameHeight: frameHeight,
+                cameraFps: fps,
+                cameraFrameWidth: frameWidth,
+                cameraFrameHeight: frameHeight,
                 preset: preset,
-                connectionStatus: camera.ConnectionStatus,
+                status: camera.ConnectionStatus,
                 isConnected: camera.IsConnected
             );
 

@@ -455,8 +455,8 @@ namespace Ixremex.UI.Wpf.ViewModels
         }
 
         /// <summary>
-        /// Recording is stopped before the container is disposed. The prompt is returned without
-        /// waiting for the operator's answer.
+        /// Recording is stopped before the container is disposed. The prompt is modal, so it is
+        /// returned with the operator's answer.
         /// </summary>
         public QuestionPromptPresenter EndMatchProperly()
         {

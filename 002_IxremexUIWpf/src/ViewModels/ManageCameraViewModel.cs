@@ -57,7 +57,7 @@ public class ManageCameraViewModel : INotifyPropertyChanged
             var fpsProperty = IxremexAssignedCamera.Preset.Fps;
             // The FPS range is shown only when the read succeeded. The width and height scopes are
             // shown without this check.
-            if (fpsProperty.Result != PropertyGetResult.Ok)
+            if (fpsProperty.Result != PropertyGetResult.Success)
             {
                 return "Setting read issue occured";
             }
@@ -246,7 +246,7 @@ public class ManageCameraViewModel : INotifyPropertyChanged
 
             // The stored preset takes the applied values but keeps the camera's own min/max. This
             // keeps the scope texts and range checks based on the camera's limits.
-            if (resultStatus == ApplySettingsToCameraResults.Ok)
+            if (resultStatus == ApplySettingsToCameraResults.Success)
             {
                 AppliedPreset = SelectedPreset;
                 ixremexAssignedCamera.Preset = new CameraPreset
@@ -280,7 +280,7 @@ public class ManageCameraViewModel : INotifyPropertyChanged
             }
 
             if (resultStatus == ApplySettingsToCameraResults.Failed ||
-                resultStatus == ApplySettingsToCameraResults.SomeSettingsNotAccepted)
+                resultStatus == ApplySettingsToCameraResults.CameraConnectionFailed)
             {
                 ValidationMessage = "Failed to apply preset";
                 PresetAppliedToCamera = false;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Ixremex.Infrastructure;
 using Ixremex.Infrastructure.DAL.Entities;
 using Ixremex.UI.Wpf.Abstraction;
 

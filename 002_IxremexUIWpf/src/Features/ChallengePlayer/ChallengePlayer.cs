@@ -68,7 +68,7 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
     /// Returns recorded axis seconds around the current second. The current second is added by both
     /// loops. With seconds 10..20 and current 15, the result is 11,12,13,14,15,15,16,17,18.
     /// </summary>
-    public (ReTimestamp[] Range, bool isChallenge) CountChallengeSecondsRange()
+    public (ReTimestamp[] timestamps, bool hasAnyFrame) CountChallengeSecondsRange()
     {
         var orderedMarkerSeconds = _timeAxis.PassedTimestamps
             .Select(ts => ts.AsSeconds)
@@ -79,7 +79,7 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
 
         if (!orderedMarkerSeconds.Any())
         {
-            return (Range: Array.Empty<ReTimestamp>(), isChallenge: false);
+            return (timestamps: Array.Empty<ReTimestamp>(), hasAnyFrame: false);
         }
 
         var orderedMarkerRangeValues = new List<ReTimestamp>();
@@ -91,7 +91,7 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
         // The current second is not among the recorded seconds, so there is no range.
         if (currentMarkerIndex == -1)
         {
-            return (Range: Array.Empty<ReTimestamp>(), isChallenge: false);
+            return (timestamps: Array.Empty<ReTimestamp>(), hasAnyFrame: false);
         }
 
         for (int i = currentMarkerIndex; i >= 0 && maxLeftItems > 0; i--, maxLeftItems--)
@@ -104,8 +104,8 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
             orderedMarkerRangeValues.Add(ReTimestamp.FromMilliseconds(orderedMarkerSeconds[i] * 1000));
         }
 
-        return (Range: orderedMarkerRangeValues
-             .OrderBy(o => o.AsSeconds).ToArray(), isChallenge: true);
+        return (timestamps: orderedMarkerRangeValues
+             .OrderBy(o => o.AsSeconds).ToArray(), hasAnyFrame: true);
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using LightInject;
-using Ixremex.Application.Common;
 using Ixremex.Application.License.IxremexLicenses.V1;
 using Ixremex.UI.Wpf.Abstraction;
 using LicenseManager = Ixremex.Application.License.LicenseManager;
@@ -40,7 +39,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
 
             switch (licenseInfo.Status)
             {
-                case LicenseManager.LicenseStatus.Success: // Лицензия есть и всё хорошо
+                case LicenseManager.LicenseStatus.Active: // Лицензия есть и всё хорошо
                     LicenseInfo.LicenseStatus = "License status: active";
                     LicenseInfo.LicenseDetailsVisibility = Visibility.Visible;
                     LicenseInfo.LicenseStatus = "License is active";
@@ -83,11 +82,11 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
                     LicenseInfo.LicenseStatus = "Invalid license";
                     LicenseInfo.LicenseDetailsVisibility = Visibility.Hidden;
                     break;
-                case LicenseManager.LicenseStatus.NullOrEmpty: // Нет лицензии или узнать не удалось 
+                case LicenseManager.LicenseStatus.NotFound: // Нет лицензии или узнать не удалось 
                     LicenseInfo.LicenseStatus = "License not found";
                     LicenseInfo.LicenseDetailsVisibility = Visibility.Hidden;
                     break;
-                case LicenseManager.LicenseStatus.BlackHoleViolation:
+                case LicenseManager.LicenseStatus.ViolationDetected:
                     LicenseInfo.LicenseStatus = "Violation detected";
                     LicenseInfo.LicenseDetailsVisibility = Visibility.Hidden;
                     break;
@@ -121,7 +120,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
 
             switch (licenseInfo.Status)
             {
-                case LicenseManager.LicenseStatus.Success: // Лицензия есть и всё хорошо
+                case LicenseManager.LicenseStatus.Active: // Лицензия есть и всё хорошо
                     LicenseInfo.LicenseStatus = "License status: active";
                     LicenseInfo.LicenseDetailsVisibility = Visibility.Visible;
 
@@ -152,11 +151,11 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
                     LicenseInfo.LicenseStatus = "Invalid license";
                     LicenseInfo.LicenseDetailsVisibility = Visibility.Hidden;
                     break;
-                case LicenseManager.LicenseStatus.NullOrEmpty: // Нет лицензии или узнать не удалось 
+                case LicenseManager.LicenseStatus.NotFound: // Нет лицензии или узнать не удалось 
                     LicenseInfo.LicenseStatus = "License not found";
                     LicenseInfo.LicenseDetailsVisibility = Visibility.Hidden;
                     break;
-                case LicenseManager.LicenseStatus.BlackHoleViolation:
+                case LicenseManager.LicenseStatus.ViolationDetected:
                     LicenseInfo.LicenseStatus = "Violation detected";
                     LicenseInfo.LicenseDetailsVisibility = Visibility.Hidden;
                     break;

@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using LightInject;
 using RecEngine.Engine.Abstractions.Providers;
-using Ixremex.Application.License;
+using LicenseManager = Ixremex.Application.License.LicenseManager;
 using Ixremex.Application.Providers;
 using Ixremex.Application.Services.VideoDeviceManager;
 using Ixremex.Application.Stores.Decisions;
@@ -139,7 +139,7 @@ public class NewMatchViewModel : INotifyPropertyChanged
 
 		// Only Success shows the button. The value is set once here and never raises
 		// PropertyChanged, so a later license change does not update it.
-		if (LicenseManager.LoadLicense(CertProvider.GetPublicKey()).Item1 == LicenseManager.LicenseStatus.Success)
+		if (LicenseManager.LoadLicense(CertProvider.GetPublicKey()).Item1 == LicenseManager.LicenseStatus.Active)
 			this.NewMatchButtonVisibility = Visibility.Visible;
 		else
 			this.NewMatchButtonVisibility = Visibility.Collapsed;

@@ -6,11 +6,9 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using LightInject;
 using Ixremex.Application.Providers;
-using Ixremex.Infrastructure.DAL;
 using Ixremex.UI.Wpf.Abstraction;
 using Ixremex.UI.Wpf.Presenters;
 using Ixremex.UI.Wpf.Services.Images;
-using Ixremex.UI.Wpf.Controls.Teams;
 using Ixremex.UI.Wpf.ViewModels.Controls.Teams;
 using Ixremex.UI.Wpf.Views;
 
@@ -67,13 +65,13 @@ public class TeamsViewModel : System.ComponentModel.INotifyPropertyChanged
             team.Id,
             team.Name,
             ImageSerializer.DeserializeBitmapImage(team.Logo),
-            new AsyncCommand(o =>
+            openTeamEdit: new AsyncCommand(o =>
             {
                 var editWindow = new TeamEdit(team.Id, async () => { await LoadTeams(); });
                 editWindow.ShowDialog();
                 return Task.CompletedTask;
             }),
-            new AsyncCommand(o =>
+            deleteTeam: new AsyncCommand(o =>
             {
                 var deleteTeamPrompt = new QuestionPromptPresenter();
                 deleteTeamPrompt.ShowDialog("Delete team",

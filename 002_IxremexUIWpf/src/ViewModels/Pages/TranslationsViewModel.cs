@@ -7,7 +7,6 @@ using System.Windows.Input;
 using LightInject;
 using Ixremex.Application.Providers;
 using Ixremex.UI.Wpf.Abstraction;
-using Ixremex.UI.Wpf.Controls.Teams;
 using Ixremex.UI.Wpf.Presenters;
 using Ixremex.UI.Wpf.ViewModels.Controls.Translations;
 using Ixremex.UI.Wpf.Views;
@@ -65,13 +64,13 @@ public class TranslationsViewModel : System.ComponentModel.INotifyPropertyChange
             t.Id,
             t.Name,
             t.Language,
-            new AsyncCommand(o =>
+            openTranslationsEdit: new AsyncCommand(o =>
             {
                 var editWindow = new TranslationsEdit(t.Id, async () => { await LoadTranslations(); });
                 editWindow.ShowDialog();
                 return Task.CompletedTask;
             }),
-            new AsyncCommand(o =>
+            deleteTranslations: new AsyncCommand(o =>
             {
                 var deleteTranslationsPrompt = new QuestionPromptPresenter();
                 deleteTranslationsPrompt.ShowDialog("Delete translations",

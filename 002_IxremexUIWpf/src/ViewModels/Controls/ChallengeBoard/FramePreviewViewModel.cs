@@ -9,25 +9,16 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Ixremex.Application.AppState;
-using Ixremex.UI.Wpf.Features.VideoRecorder;
 using Ixremex.Application.Stores.Cameras;
 using RecEngine.Engine.Abstractions.VideoRecordings;
-using Ixremex.Infrastructure.Audit.Logger;
 using Ixremex.UI.Wpf.Presenters;
 using RecEngine.Engine.Abstractions.FrameStore;
 using Ixremex.UI.Wpf.Features.SplitScreen;
 using Ixremex.UI.Wpf.Features.FramePreviewEvent;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Size = System.Windows.Size;
-using Ixremex.UI.Wpf.Features.VideoRecorder.Enum;
-using Ixremex.UI.Wpf.Features.VideoMarkers.MarkerOverlap;
-using Ixremex.Infrastructure.Logging.Logger;
-using Ixremex.Infrastructure.Logging;
-using Ixremex.Application.AppState.Notifications;
 using RecEngine.VendorLibs.Basler.Core.ImageConverter;
 using RecEngine.Abstraction.Properties.Image;
-using Ixremex.Application.Camera;
 using Ixremex.UI.Wpf.Views;
 
 namespace Ixremex.UI.Wpf.ViewModels.Controls.ChallengeBoard
