@@ -1,4 +1,3 @@
-using RecEngine.Engine.Abstractions.Camera.Settings;
 using RecEngine.Engine.Abstractions.Camera.Settings.Properties;
 using Ixremex.Application.Stores.Cameras;
 

@@ -39,7 +39,7 @@ namespace Ixremex.Application.License
         /// licence path, replacing any earlier one. An expired licence is returned but not
         /// installed. On a violation this returns a null licence, unlike LoadLicense.
         /// </summary>
-        public static (LicenseStatus status, IxremexLicense license) LoadNewLicense(string licenseFilePath, byte[] publicKey)
+        public static (LicenseStatus Status, IxremexLicense License) LoadNewLicense(string licenseFilePath, byte[] publicKey)
         {
             if (!LicenseExists(licenseFilePath)) return (LicenseStatus.NotFound, null);
 
@@ -63,7 +63,7 @@ namespace Ixremex.Application.License
         /// The checks run in this order: file presence, decoding, signature and hardware, clock
         /// rollback, then validity period. The first check that fails decides the status.
         /// </summary>
-        public static (LicenseStatus status, IxremexLicense license) LoadLicense(byte[] publicKey)
+        public static (LicenseStatus Status, IxremexLicense License) LoadLicense(byte[] publicKey)
         {
             EnsureFolderStructureExists(Path.Combine(AppDataPath, IxremexDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory));
 

@@ -1,4 +1,3 @@
-using RecEngine.Engine.Abstractions.Camera.Settings;
 using RecEngine.Engine.Abstractions.Camera.Settings.Properties;
 
 namespace Ixremex.Application.DTO.VideoDeviceManager

@@ -1,5 +1,4 @@
 using RecEngine.Engine.Abstractions.Camera.Settings.Properties;
-using RecEngine.Engine.Abstractions.Camera.Settings;
 
 namespace Ixremex.Application.Stores.Cameras;
 
