@@ -3,7 +3,6 @@ using RecEngine.VendorLibs.Basler.Core.FrameStore;
 using RecEngine.VendorLibs.Basler.Core.ImageConverter;
 
 using SharpAvi;
-using SharpAvi.Codecs;
 using SharpAvi.Output;
 
 using System;

@@ -2,9 +2,6 @@ using RecEngine.Engine.Abstractions.Time;
 using RecEngine.VendorLibs.Basler.Core.FrameStore;
 using RecEngine.VendorLibs.Basler.Core.ImageConverter;
 
-using SharpAvi;
-using SharpAvi.Codecs;
-using SharpAvi.Output;
 
 using System.IO.MemoryMappedFiles;
 
