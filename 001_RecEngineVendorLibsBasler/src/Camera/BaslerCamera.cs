@@ -268,7 +268,7 @@ namespace RecEngine.VendorLibs.Basler.Camera
         {
             if (e.GrabResult.GrabSucceeded)
             {
-                var width = e.GrabResult.Width, height = e.GrabResult.Height;
+                int width = e.GrabResult.Width, height = e.GrabResult.Height;
                 var pixelType = e.GrabResult.PixelTypeValue.ToString();
                 // Frames whose size or pixel format differ from the preset are dropped before any
                 // timestamp or buffer state changes. This keeps every disk block the same size.

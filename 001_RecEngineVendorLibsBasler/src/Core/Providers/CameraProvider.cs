@@ -78,8 +78,8 @@ public sealed class CameraProvider : ICameraProvider
                 new CameraPreset(
                     id: Guid.NewGuid(),
                     name: string.Empty,
-                    width: presetFrameWidth,
-                    height: presetFrameHeight,
+                    frameWidth: presetFrameWidth,
+                    frameHeight: presetFrameHeight,
                     fps: presetFps),
                 new SpecificCameraSettings(presetPixelType));
 

@@ -2,7 +2,6 @@ using RecEngine.Engine.Abstractions.Time;
 using RecEngine.VendorLibs.Basler.Core.FrameStore;
 using RecEngine.VendorLibs.Basler.Core.ImageConverter;
 
-
 using System.IO.MemoryMappedFiles;
 
 namespace RecEngine.VendorLibs.Basler.Core.VideoExport;

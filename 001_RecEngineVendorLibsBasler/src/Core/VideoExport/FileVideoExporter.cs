@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 
-using static RecEngine.VendorLibs.Basler.Core.FrameStore.LoopDiskBufferFrameStore;
+using RecEngine.VendorLibs.Basler.Core.FrameStore.LoopDiskBufferFrameStore;
 namespace RecEngine.VendorLibs.Basler.Core.VideoExport;
 
 internal sealed class FileVideoExporter
