@@ -133,9 +133,9 @@ namespace Ixremex.Application.Services.VideoDeviceManager
                             "Disconnected"
                         ));
                     }
-                    // Runs for both outcomes, so the instance is released even when opening it
-                    // failed.
-                    camera.Dispose();
+                    // Runs for both outcomes; a camera that failed to open comes back null and has
+                    // nothing to release.
+                    camera?.Dispose();
                 });
 
 
@@ -265,7 +265,7 @@ namespace Ixremex.Application.Services.VideoDeviceManager
                             );
                         }
 
-                        camera.Dispose();
+                        camera?.Dispose();
                     }
                 );
 
