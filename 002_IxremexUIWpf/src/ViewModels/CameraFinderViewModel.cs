@@ -17,7 +17,6 @@ using System.Windows;
 using System.Windows.Input;
 using Ixremex.Application.DTO;
 using RecEngine.Engine.Abstractions.Camera;
-using RecEngine.Engine.Abstractions.Camera.DeviceManagement;
 
 namespace Ixremex.UI.Wpf.ViewModels
 {

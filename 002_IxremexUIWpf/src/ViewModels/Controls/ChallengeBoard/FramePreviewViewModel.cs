@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Ixremex.Application.Stores.Cameras;
-using RecEngine.Engine.Abstractions.VideoRecordings;
 using Ixremex.UI.Wpf.Presenters;
 using RecEngine.Engine.Abstractions.FrameStore;
 using Ixremex.UI.Wpf.Features.SplitScreen;
@@ -18,7 +17,6 @@ using Ixremex.UI.Wpf.Features.FramePreviewEvent;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Size = System.Windows.Size;
 using RecEngine.VendorLibs.Basler.Core.ImageConverter;
-using RecEngine.Abstraction.Properties.Image;
 using Ixremex.UI.Wpf.Views;
 
 namespace Ixremex.UI.Wpf.ViewModels.Controls.ChallengeBoard
