@@ -160,8 +160,8 @@ public class CamerasInspectionViewModel : INotifyPropertyChanged
         // Counts come from the same snapshot as the cards, for example "plugged: 3/4" when one of
         // four cameras is disconnected.
         WindowTitle = $"Cameras inspection (plugged: {connectedCamersCount}/{camersCount})";
-        // With no assigned cameras both counts are zero, so starting is allowed.
-        CanStartMatch = connectedCamersCount == camersCount;
+        // With no assigned cameras there is nothing to record, so starting stays disabled.
+        CanStartMatch = camersCount > 0 && connectedCamersCount == camersCount;
     }
     
     public event PropertyChangedEventHandler PropertyChanged;
