@@ -246,6 +246,7 @@ namespace Ixremex.UI.Wpf.ViewModels
 
             Id = mediaResource.Id;
             Name = mediaResource.Name;
+            OnPropertyChanged(nameof(WindowTitle));
             MediaResourcePath = mediaResource.Path;
             SelectedMediaType = AvailableMediaResourceTypes.First(x => x.Type == mediaResource.Type);
         }

@@ -146,6 +146,7 @@ namespace Ixremex.UI.Wpf.ViewModels
             var preset = PresetProvider.GetById(presetId.Value);
             PresetId = preset.Id;
             Name = preset.Name;
+            OnPropertyChanged(nameof(WindowTitle));
             FrameWidth = preset.FrameWidth;
             FrameHeight = preset.FrameHeight;
             Fps = preset.Fps;

@@ -184,6 +184,7 @@ namespace Ixremex.UI.Wpf.ViewModels
             // First throws if the group has no decision with this id.
             var prompt = DecisionStore.GetDecisionGroupById(promptGroupId).Decisions.First(p => p.Id == promptId);
             CallUnderReview = prompt.CallUnderReview;
+            OnPropertyChanged(nameof(WindowTitle));
             // This must run before OverturnedOutcome is assigned. Enabling it clears
             // OverturnedOutcome, and the next line restores the stored value. Reversing the order
             // would wipe the stored value.

@@ -33,9 +33,9 @@ namespace Ixremex.UI.Wpf.ViewModels
             if (promptGroupId.HasValue)
             {
                 _isEditMode = true;
-                // The load runs on a thread-pool thread and is not awaited, so Id and Name are set
-                // some time after the constructor returns.
-                _ = Task.Run(() => LoadPromptGroup(promptGroupId));
+                // Loaded before the constructor returns: this view model raises no change
+                // notification, so the view only sees values set before it binds.
+                LoadPromptGroup(promptGroupId);
             }
             else
             {

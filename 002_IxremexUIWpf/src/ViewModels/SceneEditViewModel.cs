@@ -337,6 +337,7 @@ namespace Ixremex.UI.Wpf.ViewModels
             var scene = SceneStore.GetSceneById(sceneId.Value);
             Id = scene.Id;
             Name = scene.Name;
+            OnPropertyChanged(nameof(WindowTitle));
             // Each slot is matched by Id, so the selection is an item of MediaResources rather
             // than the object read from the store. A slot whose resource is no longer in the list
             // loads as null.

@@ -154,6 +154,7 @@ namespace Ixremex.UI.Wpf.ViewModels
 
             TeamId = team.Id;
             Name = team.Name;
+            OnPropertyChanged(nameof(WindowTitle));
             _logoBytes = team.Logo;
             _logoExtension = team.LogoExtension;
             Logo = ImageSerializer.DeserializeBitmapImage(team.Logo);

@@ -161,6 +161,7 @@ namespace Ixremex.UI.Wpf.ViewModels
 
             TranslationsId = translations.Id;
             Name = translations.Name;
+            OnPropertyChanged(nameof(WindowTitle));
 
             Language = translations.Language;
 
