@@ -2,7 +2,6 @@ using Ixremex.UI.Wpf.ViewModels;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Threading;
 
 namespace Ixremex.UI.Wpf.Views;
 
