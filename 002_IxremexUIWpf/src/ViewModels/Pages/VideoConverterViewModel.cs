@@ -154,8 +154,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
                 return Enumerable.Empty<RecordedChallenge>();
             }
 
-            // Deferred: each enumeration builds new RecordedChallenge objects from the path array
-            // captured above.
+            // Built once, so a challenge keeps its export progress when its catalog is opened again.
             return challengePaths
                 .Select((challengePath) => new RecordedChallenge
                 (
@@ -196,7 +195,8 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
                             true);
                     })
                 ))
-                .OrderBy((o) => o.Name);
+                .OrderBy((o) => o.Name)
+                .ToList();
         }
 
         private static bool FileExists(string path)
