@@ -1,8 +1,11 @@
+using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Ixremex.UI.Wpf.ViewModels;
+using Ixremex.UI.Wpf.ViewModels.Controls.ChallengeBoard;
 
 namespace Ixremex.UI.Wpf.Views;
 
@@ -46,6 +49,24 @@ public partial class ChallengeBoard : Window
         var renderingCanvasHeight = e.NewSize.Height;
 
         vm.UpdateCanvasActualSize(renderingCanvasWidth, renderingCanvasHeight);
+    }
+
+    /// <summary>
+    /// With the layout unlocked, dragging a tile moves it and dragging its corner resizes it; save
+    /// layout stores what these set.
+    /// </summary>
+    private void MoveThumb_DragDelta(object sender, DragDeltaEventArgs e)
+    {
+        var preview = (FramePreviewViewModel)((Thumb)sender).DataContext;
+        preview.CanvasLeft += e.HorizontalChange;
+        preview.CanvasTop += e.VerticalChange;
+    }
+
+    private void ResizeThumb_DragDelta(object sender, DragDeltaEventArgs e)
+    {
+        var preview = (FramePreviewViewModel)((Thumb)sender).DataContext;
+        preview.FrameWidth = Math.Max(preview.FrameWidth + e.HorizontalChange, 50);
+        preview.FrameHeight = Math.Max(preview.FrameHeight + e.VerticalChange, 50);
     }
 
     private void ChallengeBoard_OnClosing(object sender, CancelEventArgs e)

@@ -249,8 +249,8 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
             .OrderBy(ts => ts)
             .ToArray();
 
-        // Max throws when no seconds have been recorded yet.
-        var theLast = uniqTimestamps.Max() * 1000 + 999;
+        // With no second recorded yet (P before the axis's first tick) every slot holds 999.
+        var theLast = uniqTimestamps.DefaultIfEmpty().Max() * 1000 + 999;
 
         int i = 0;
         for (int j = 0; j < uniqTimestamps.Length; j++)

@@ -95,9 +95,9 @@ namespace Ixremex.UI.Wpf.ViewModels.Controls.ChallengeBoard
         private Brush _borderColor { get => new SolidColorBrush(Color.FromRgb(23, 31, 42)); }
         /// <summary>
         /// Starts in the same colour as _borderColor, so an unmarked tile matches one that has been
-        /// unselected.
+        /// unselected. Frozen, because tiles are built on pool threads and the UI draws it.
         /// </summary>
-        private Brush _frameColor = new SolidColorBrush(Color.FromRgb(23, 31, 42));
+        private Brush _frameColor = (Brush)new SolidColorBrush(Color.FromRgb(23, 31, 42)).GetAsFrozen();
 
         Brush _selectedScreenToUpdateFrameBorderColor;
         public Brush SelectedScreenToUpdateFrameBorderColor
@@ -361,14 +361,14 @@ namespace Ixremex.UI.Wpf.ViewModels.Controls.ChallengeBoard
 
             LockUiMovement();
 
-            // Needs a frame to have arrived already, because FrameToPreview.Width is read to reset
-            // preview 1. ConnectId is assigned later in the constructor, but it is only read when
-            // the command runs.
+            // Before the first frame no size is passed and the reset uses the broadcast image's
+            // own. ConnectId is assigned later in the constructor, but it is only read when the
+            // command runs.
             BroadcastThisPreview = new RelayCommand(arg =>
             {
                 SelectedScreenToUpdateFrame = SplitPlayerTarget.First;
                 broadcastPresenter.Show();
-                broadcastPresenter.ResetPreview1ToDefaultSettings(FrameToPreview.Width, FrameToPreview.Height);
+                broadcastPresenter.ResetPreview1ToDefaultSettings(FrameToPreview?.Width, FrameToPreview?.Height);
                 // Other tiles on the same target drop it, and this tile's own handler turns its
                 // broadcasting on.
                 GlobalEventManager.EmitBroadcastStartedForPreview(ConnectId, SelectedScreenToUpdateFrame);
@@ -387,7 +387,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Controls.ChallengeBoard
             SelectFirstScreen = new RelayCommand(args =>
             {
                 SelectedScreenToUpdateFrame = SplitPlayerTarget.First;
-                broadcastPresenter.ResetPreview1ToDefaultSettings(FrameToPreview.Width, FrameToPreview.Height);
+                broadcastPresenter.ResetPreview1ToDefaultSettings(FrameToPreview?.Width, FrameToPreview?.Height);
                 GlobalEventManager.EmitBroadcastStartedForPreview(ConnectId, SelectedScreenToUpdateFrame);
 
             });
@@ -395,7 +395,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Controls.ChallengeBoard
             SelectSecondScreen = new RelayCommand(args =>
             {
                 SelectedScreenToUpdateFrame = SplitPlayerTarget.Second;
-                broadcastPresenter.ResetPreview2ToDefaultSettings(FrameToPreview.Width, FrameToPreview.Height);
+                broadcastPresenter.ResetPreview2ToDefaultSettings(FrameToPreview?.Width, FrameToPreview?.Height);
                 GlobalEventManager.EmitBroadcastStartedForPreview(ConnectId, SelectedScreenToUpdateFrame);
             });
 
