@@ -37,8 +37,9 @@ namespace Ixremex.UI.Wpf.ViewModels
 
             // Builds one card per decision in the group. Each card gets three callbacks: the first
             // shows the placeholder with a transparent decision background, and the other two go
-            // live using the decision's successful or unsuccessful background colour.
-            _decisionCards = decisionGroup.Decisions.Select(d => new Ixremex.UI.Wpf.Controls.Decisions.StreamControlDecisionCardModel(
+            // live using the decision's successful or unsuccessful background colour. A match
+            // started with no decision group has no cards.
+            _decisionCards = decisionGroup?.Decisions.Select(d => new Ixremex.UI.Wpf.Controls.Decisions.StreamControlDecisionCardModel(
                 d.CallUnderReview,
                 d.OutcomeByTeamEnabled,
                 d.ConfirmedOutcome,
