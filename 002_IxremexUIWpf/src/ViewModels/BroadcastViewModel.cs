@@ -37,8 +37,9 @@ namespace Ixremex.UI.Wpf.ViewModels
 
             // Builds one card per decision in the group. Each card gets three callbacks: the first
             // shows the placeholder with a transparent decision background, and the other two go
-            // live using the decision's successful or unsuccessful background colour.
-            _decisionCards = decisionGroup.Decisions.Select(d => new Ixremex.UI.Wpf.Controls.Decisions.StreamControlDecisionCardModel(
+            // live using the decision's successful or unsuccessful background colour. A match
+            // started with no decision group has no cards.
+            _decisionCards = decisionGroup?.Decisions.Select(d => new Ixremex.UI.Wpf.Controls.Decisions.StreamControlDecisionCardModel(
                 d.CallUnderReview,
                 d.OutcomeByTeamEnabled,
                 d.ConfirmedOutcome,
@@ -339,6 +340,10 @@ namespace Ixremex.UI.Wpf.ViewModels
         private void SwitchToStreamViewAction()
         {
             StreamPresenter.Show();
+            // The stream's panes report their sizes only once it is shown, so the geometry is
+            // sent again against them.
+            StreamPresenter.SetImageStream1(Width, Height, Left, Top, SingleGridWidth, SingleGridHeight);
+            StreamPresenter.SetImageStream2(SplitWidth, SplitHeight, SplitLeft, SplitTop, SplitSingleGridWidth, SplitSingleGridHeight);
             StreamPresenter.CleanDecision();
             StreamPresenter.SwitchToStreamView();
             StreamPresenter.HideChallengeOutcome();
