@@ -9,6 +9,7 @@ using Ixremex.Application.License.Components;
 using Ixremex.Application.License.IxremexLicenses.V1;
 using Ixremex.Application.Providers;
 using Ixremex.Application.Stores.Cameras;
+using Ixremex.Application.Stores.Decisions;
 using Ixremex.Application.Stores.MediaResources;
 using Ixremex.Application.Stores.Scenes;
 using Ixremex.Infrastructure.DAL.Entities;
@@ -18,7 +19,6 @@ namespace Ixremex.Tests
 {
     /// <summary>
     /// The jobs of part 003, each through its own store in the shared ApplicationData folder.
-    /// DecisionStore is left out: its Decision names WPF brushes, which this runtime cannot load.
     /// </summary>
     [Collection("ApplicationData")]
     public class ApplicationTests
@@ -57,6 +57,24 @@ namespace Ixremex.Tests
             TranslationsProvider.AddOrUpdate(new TranslationsEntity { Id = id, Name = "Polski", Language = "pl", ChallengeOutcomeSuccessful = "Zmiana decyzji" });
 
             Assert.Equal("Zmiana decyzji", TranslationsProvider.GetById(id).ChallengeOutcomeSuccessful);
+        }
+
+        [Fact]
+        public void DecisionGroupKeepsItsDecisions()
+        {
+            var group = new DecisionGroup { Id = Guid.NewGuid(), Name = "Tennis" };
+            var decision = new Decision { Id = Guid.NewGuid(), CallUnderReview = "Ball in" };
+            DecisionStore.AddOrUpdateDecisionGroup(group);
+            DecisionStore.AddOrUpdateDecisionInGroup(group.Id, decision);
+            decision.CallUnderReview = "Ball out";
+            DecisionStore.AddOrUpdateDecisionInGroup(group.Id, decision);
+
+            Assert.Equal("Ball out", Assert.Single(DecisionStore.GetDecisionGroupById(group.Id).Decisions).CallUnderReview);
+
+            DecisionStore.DeleteDecisionInGroup(group.Id, decision.Id);
+            Assert.Empty(DecisionStore.GetDecisionGroupById(group.Id).Decisions);
+            DecisionStore.DeleteDecisionGroupById(group.Id);
+            Assert.Null(DecisionStore.GetDecisionGroupById(group.Id));
         }
 
         [Fact]

@@ -26,9 +26,10 @@ using Xunit;
 namespace Ixremex.Tests
 {
     /// <summary>
-    /// IRecEngineCamera.HandleFrame names WPF's BitmapSource, so loading BaslerCamera needs
-    /// PresentationCore, which does not run here: where it cannot be found, an empty assembly of
-    /// that name with an empty BitmapSource class answers for it. No test makes a bitmap.
+    /// IRecEngineCamera.HandleFrame names WPF's BitmapSource and Decision names SolidColorBrush, so
+    /// loading BaslerCamera or storing a Decision needs PresentationCore, which does not run here:
+    /// where it cannot be found, an empty assembly of that name with those two empty classes answers
+    /// for it. No test makes a bitmap or a brush.
     /// </summary>
     internal static class WpfTypeNames
     {
@@ -38,7 +39,9 @@ namespace Ixremex.Tests
             if (name.Name != "PresentationCore")
                 return null;
             var assembly = new PersistedAssemblyBuilder(name, typeof(object).Assembly);
-            assembly.DefineDynamicModule(name.Name).DefineType("System.Windows.Media.Imaging.BitmapSource", TypeAttributes.Public).CreateType();
+            var module = assembly.DefineDynamicModule(name.Name);
+            module.DefineType("System.Windows.Media.Imaging.BitmapSource", TypeAttributes.Public).CreateType();
+            module.DefineType("System.Windows.Media.SolidColorBrush", TypeAttributes.Public).CreateType();
             var path = Path.Combine(Path.GetTempPath(), "ixremex-wpf-" + Guid.NewGuid().ToString("N") + ".dll");
             assembly.Save(path);
             return context.LoadFromAssemblyPath(path);
