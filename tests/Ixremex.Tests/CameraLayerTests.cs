@@ -122,7 +122,7 @@ namespace Ixremex.Tests
         }
 
         [Fact]
-        public async Task Discovery_lists_plugged_cameras_with_their_settings_and_drops_assigned_ones()
+        public async Task DiscoveryListsPluggedCamerasWithTheirSettingsAndDropsAssignedOnes()
         {
             Environment.SetEnvironmentVariable("BASLER_STANDIN_CAMERAS", "DISC-1,DISC-2");
             var service = new CameraService(Provider());
@@ -153,7 +153,7 @@ namespace Ixremex.Tests
         }
 
         [Fact]
-        public async Task A_listed_camera_that_cannot_be_opened_still_gives_a_row_with_failed_settings()
+        public async Task AListedCameraThatCannotBeOpenedStillGivesARowWithFailedSettings()
         {
             Environment.SetEnvironmentVariable("BASLER_STANDIN_CAMERAS", "DISC-3");
             var service = new CameraService(Provider(new StaleDiscovery()));
@@ -165,7 +165,7 @@ namespace Ixremex.Tests
         }
 
         [Fact]
-        public async Task An_applied_preset_is_read_back_and_an_out_of_range_value_fails()
+        public async Task AnAppliedPresetIsReadBackAndAnOutOfRangeValueFails()
         {
             Environment.SetEnvironmentVariable("BASLER_STANDIN_CAMERAS", "PRESET-1");
             var service = new CameraService(Provider());
@@ -179,7 +179,7 @@ namespace Ixremex.Tests
         }
 
         [Fact]
-        public async Task Recorded_frames_replay_by_timestamp_and_the_ring_keeps_only_the_newest()
+        public async Task RecordedFramesReplayByTimestampAndTheRingKeepsOnlyTheNewest()
         {
             var settings = new List<PropertySetResult>();
             var (container, cameras, second) = await Record(c =>
@@ -226,7 +226,7 @@ namespace Ixremex.Tests
         }
 
         [Fact]
-        public async Task Exporting_recorded_seconds_writes_the_frames_and_their_metadata()
+        public async Task ExportingRecordedSecondsWritesTheFramesAndTheirMetadata()
         {
             var (container, cameras, second) = await Record(_ => { }, ("EXPORT-1", 10));
             using var _ = container;

@@ -17,7 +17,7 @@ namespace Ixremex.Tests
     public class CameraScreensTests
     {
         [Fact]
-        public void Camera_settings_are_saved_to_the_camera_and_the_rotation_to_its_stored_entry()
+        public void CameraSettingsAreSavedToTheCameraAndTheRotationToItsStoredEntry()
         {
             Environment.SetEnvironmentVariable("BASLER_STANDIN_CAMERAS", "SETTINGS-1");
             var (found, camera) = new CameraProvider(new IDiscoveryService[] { new BaslerDiscoveryService() })
