@@ -17,11 +17,23 @@ namespace Ixremex.UI.Wpf.Presenters;
 public class StreamPresenter : Abstraction.BasePresenter<Stream>
 {
     private readonly StreamViewModel _viewModel;
+    // The last geometry sent to each pane, scaled again when that pane reports a new size.
+    private Action _rescaleStream1 = () => { };
+    private Action _rescaleStream2 = () => { };
 
     public StreamPresenter(Scene scene)
     {
         // A null scene falls back to Scene.Empty so the view model is never built with null.
         _viewModel = new StreamViewModel(scene ?? Scene.Empty);
+        // The panes push their sizes only after layout, later than the geometry sent on show, and
+        // again whenever the window is resized.
+        _viewModel.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName is nameof(StreamViewModel.SingleGridWidth) or nameof(StreamViewModel.SingleGridHeight))
+                _rescaleStream1();
+            else if (e.PropertyName is nameof(StreamViewModel.SplitSingleGridWidth) or nameof(StreamViewModel.SplitSingleGridHeight))
+                _rescaleStream2();
+        };
     }
 
     public void SwitchSplitScreenMode(SplitScreenMode mode)
@@ -117,6 +129,7 @@ public class StreamPresenter : Abstraction.BasePresenter<Stream>
 
     public void SetImageStream1(double width, double height, double left, double top, double sourceCanvasWidth, double sourceCanvasHeight)
     {
+        _rescaleStream1 = () => SetImageStream1(width, height, left, top, sourceCanvasWidth, sourceCanvasHeight);
         // Uses the smaller ratio so the source keeps its aspect ratio. For example, an 800x600
         // grid and a 1920x1080 canvas give 0.417 and 0.556, so the scale is 0.417 and a 1920-wide
         // image becomes 800 wide.
@@ -132,6 +145,7 @@ public class StreamPresenter : Abstraction.BasePresenter<Stream>
     
     public void SetImageStream2(double width, double height, double left, double top, double sourceCanvasWidth, double sourceCanvasHeight)
     {
+        _rescaleStream2 = () => SetImageStream2(width, height, left, top, sourceCanvasWidth, sourceCanvasHeight);
         // Same uniform fit as SetImageStream1, but measured against the split-screen grid.
         double scaleX = _viewModel.SplitSingleGridWidth / sourceCanvasWidth;
         double scaleY = _viewModel.SplitSingleGridHeight / sourceCanvasHeight;

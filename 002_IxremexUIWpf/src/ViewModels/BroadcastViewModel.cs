@@ -340,10 +340,6 @@ namespace Ixremex.UI.Wpf.ViewModels
         private void SwitchToStreamViewAction()
         {
             StreamPresenter.Show();
-            // The stream's panes report their sizes only once it is shown, so the geometry is
-            // sent again against them.
-            StreamPresenter.SetImageStream1(Width, Height, Left, Top, SingleGridWidth, SingleGridHeight);
-            StreamPresenter.SetImageStream2(SplitWidth, SplitHeight, SplitLeft, SplitTop, SplitSingleGridWidth, SplitSingleGridHeight);
             StreamPresenter.CleanDecision();
             StreamPresenter.SwitchToStreamView();
             StreamPresenter.HideChallengeOutcome();
