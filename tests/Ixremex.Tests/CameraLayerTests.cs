@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Reflection.Emit;
-using System.Runtime.CompilerServices;
-using System.Runtime.Loader;
 using System.Threading;
 using System.Threading.Tasks;
 using Ixremex.Application.Services.VideoDeviceManager;
@@ -25,29 +21,6 @@ using Xunit;
 
 namespace Ixremex.Tests
 {
-    /// <summary>
-    /// IRecEngineCamera.HandleFrame names WPF's BitmapSource and Decision names SolidColorBrush, so
-    /// loading BaslerCamera or storing a Decision needs PresentationCore, which does not run here:
-    /// where it cannot be found, an empty assembly of that name with those two empty classes answers
-    /// for it. No test makes a bitmap or a brush.
-    /// </summary>
-    internal static class WpfTypeNames
-    {
-        [ModuleInitializer]
-        internal static void Init() => AssemblyLoadContext.Default.Resolving += (context, name) =>
-        {
-            if (name.Name != "PresentationCore")
-                return null;
-            var assembly = new PersistedAssemblyBuilder(name, typeof(object).Assembly);
-            var module = assembly.DefineDynamicModule(name.Name);
-            module.DefineType("System.Windows.Media.Imaging.BitmapSource", TypeAttributes.Public).CreateType();
-            module.DefineType("System.Windows.Media.SolidColorBrush", TypeAttributes.Public).CreateType();
-            var path = Path.Combine(Path.GetTempPath(), "ixremex-wpf-" + Guid.NewGuid().ToString("N") + ".dll");
-            assembly.Save(path);
-            return context.LoadFromAssemblyPath(path);
-        };
-    }
-
     [CollectionDefinition("Stand-in cameras", DisableParallelization = true)]
     public class StandInCamerasCollection
     {

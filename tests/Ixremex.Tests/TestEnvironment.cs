@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
+using System.Runtime.Loader;
 
 namespace Ixremex.Tests
 {
@@ -17,5 +20,30 @@ namespace Ixremex.Tests
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
         }
+    }
+
+    /// <summary>
+    /// IRecEngineCamera.HandleFrame names WPF's BitmapSource and Decision names SolidColorBrush, so
+    /// loading BaslerCamera or storing a Decision needs PresentationCore, which does not run here:
+    /// where it cannot be found, an empty assembly of that name with those two empty classes answers
+    /// for it. No test makes a bitmap or a brush.
+    /// </summary>
+    internal static class WpfTypeNames
+    {
+        // Built once: tests in parallel collections may ask for it at the same time.
+        private static readonly Lazy<string> EmptyPresentationCore = new(() =>
+        {
+            var assembly = new PersistedAssemblyBuilder(new AssemblyName("PresentationCore"), typeof(object).Assembly);
+            var module = assembly.DefineDynamicModule("PresentationCore");
+            module.DefineType("System.Windows.Media.Imaging.BitmapSource", TypeAttributes.Public).CreateType();
+            module.DefineType("System.Windows.Media.SolidColorBrush", TypeAttributes.Public).CreateType();
+            var path = Path.Combine(Path.GetTempPath(), "ixremex-wpf-" + Guid.NewGuid().ToString("N") + ".dll");
+            assembly.Save(path);
+            return path;
+        });
+
+        [ModuleInitializer]
+        internal static void Init() => AssemblyLoadContext.Default.Resolving += (context, name) =>
+            name.Name == "PresentationCore" ? context.LoadFromAssemblyPath(EmptyPresentationCore.Value) : null;
     }
 }
