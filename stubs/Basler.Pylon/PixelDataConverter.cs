@@ -1,5 +1,5 @@
 // Stand-in for the pylon SDK (Basler.Pylon): pixel format conversion. Demosaics an 8-bit Bayer
-// frame (bilinear) into packed RGB, three bytes a pixel, top-down and unpadded.
+// frame (bilinear) into packed RGB or BGR, three bytes a pixel, top-down and unpadded.
 using System;
 
 namespace Basler.Pylon
@@ -14,8 +14,9 @@ namespace Basler.Pylon
         /// </summary>
         public void Convert(byte[] destination, byte[] source, PixelType sourcePixelType, int width, int height, int paddingX, ImageOrientation orientation)
         {
-            if (OutputPixelFormat != PixelType.RGB8packed)
-                throw new NotSupportedException("Only RGB8packed output is supported.");
+            if (OutputPixelFormat != PixelType.RGB8packed && OutputPixelFormat != PixelType.BGR8packed)
+                throw new NotSupportedException("Only RGB8packed and BGR8packed output are supported.");
+            var bgr = OutputPixelFormat == PixelType.BGR8packed;
 
             // Colour (0 = R, 1 = G, 2 = B) of the 2 x 2 cells: (0,0), (1,0), (0,1), (1,1).
             int[] cells = sourcePixelType switch
@@ -53,7 +54,7 @@ namespace Basler.Pylon
                     var target = (y * width + x) * 3;
                     for (var c = 0; c < 3; c++)
                     {
-                        destination[target + c] = c == own
+                        destination[target + (bgr ? 2 - c : c)] = c == own
                             ? source[(orientation == ImageOrientation.BottomUp ? height - 1 - y : y) * stride + x]
                             : (byte)(count[c] == 0 ? 0 : sum[c] / count[c]);
                     }

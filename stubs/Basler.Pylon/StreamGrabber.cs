@@ -16,7 +16,8 @@ namespace Basler.Pylon
         BayerRG8 = 0x01080009,
         BayerGB8 = 0x0108000A,
         BayerBG8 = 0x0108000B,
-        RGB8packed = 0x02180014
+        RGB8packed = 0x02180014,
+        BGR8packed = 0x02180015
     }
 
     public enum ImageOrientation

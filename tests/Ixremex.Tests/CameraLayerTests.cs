@@ -199,6 +199,19 @@ namespace Ixremex.Tests
         }
 
         [Fact]
+        public void ARedOnlyBayerFrameComesOutAsBgrWithRedInTheThirdByte()
+        {
+            // BayerRG8 has its red sites on even rows and even columns.
+            var frame = new byte[16];
+            foreach (var site in new[] { 0, 2, 8, 10 })
+                frame[site] = 200;
+
+            var pixels = BaslerImageConverter.DemosaicFrame(frame, 4, 4, (int)Basler.Pylon.ImageOrientation.TopDown, (int)Basler.Pylon.PixelType.BayerRG8);
+
+            Assert.Equal(new byte[] { 0, 0, 200 }, pixels.Take(3));
+        }
+
+        [Fact]
         public async Task ExportingRecordedSecondsWritesTheFramesAndTheirMetadata()
         {
             var (container, cameras, second) = await Record(_ => { }, ("EXPORT-1", 10));

@@ -4,7 +4,7 @@ namespace RecEngine.VendorLibs.Basler.ImageConverter;
 public static class BaslerImageConverter
 {
     /// <summary>
-    /// Converts a raw sensor frame to packed RGB, three bytes per pixel; pixelType and
+    /// Converts a raw sensor frame to packed BGR, three bytes per pixel; pixelType and
     /// imageOrientation must be valid pylon enum values.
     /// </summary>
     public static byte[] DemosaicFrame(byte[] frame, int width, int height, int imageOrientation, int pixelType)
@@ -14,8 +14,7 @@ public static class BaslerImageConverter
 
         PixelDataConverter converter = new PixelDataConverter();
 
-        // Output is RGB order while the callers label the bytes as Bgr24.
-        converter.OutputPixelFormat = PixelType.RGB8packed;
+        converter.OutputPixelFormat = PixelType.BGR8packed;
 
         converter.Convert(
                 deBayeredBuffer,

@@ -161,5 +161,6 @@ public class StreamPresenter : Abstraction.BasePresenter<Stream>
     {
         _viewModel.Decision = string.Empty;
         _viewModel.DecisionMakingStatus = string.Empty;
+        _viewModel.DecisionBackground = null;
     }
 }

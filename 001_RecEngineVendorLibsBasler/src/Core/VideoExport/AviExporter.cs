@@ -31,9 +31,8 @@ public class AviExporter
 
         using (var writer = new AviWriter(outputPath))
         {
-            // The rate is FramesInBuffer / Fps capped at 30; the comparison uses integer division,
-            // e.g. 300 frames at 10 fps gives 30.
-            writer.FramesPerSecond = metadata.FramesInBuffer / metadata.Fps > 30 ? 30 : (decimal)metadata.FramesInBuffer / metadata.Fps;
+            // The rate is the recording's Fps capped at 30, e.g. 25 fps stays 25 and 60 fps gives 30.
+            writer.FramesPerSecond = metadata.Fps > 30 ? 30 : metadata.Fps;
             writer.EmitIndex1 = true;
 
             // For 90 or 270 degrees width and height swap, e.g. 1920x1080 becomes 1080x1920.

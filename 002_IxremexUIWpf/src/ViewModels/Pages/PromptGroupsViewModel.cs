@@ -168,6 +168,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
             {
                 AddPromptToGroupVisibility = Visibility.Hidden;
                 _selectedGroupId = null;
+                SelectedGroupName = null;
             }
         }
 

@@ -182,6 +182,9 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
                                 RecordedChallengeFromCurrentCatalog = RecordedChallengeFromCurrentCatalog
                                     .Where((o) => o.FullPath != challengePath)
                                     .ToList();
+                                // The catalog keeps the shorter list, so opening it again does not bring the
+                                // challenge back.
+                                MatchCatalogs.First((c) => c.Path == matchCatalogPath).Challenges = RecordedChallengeFromCurrentCatalog;
 
                                 deleteChallengePrompt.Close();
 
@@ -236,7 +239,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
         public string CatalogName { get; private set; }
         public string Path { get; private set; }
 
-        public IEnumerable<RecordedChallenge> Challenges { get; private set; }
+        public IEnumerable<RecordedChallenge> Challenges { get; set; }
 
         public Visibility Visibility { get; private set; }
 
