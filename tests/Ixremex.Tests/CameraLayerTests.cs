@@ -12,7 +12,9 @@ using RecEngine.Engine.Abstractions.Camera.Settings.Properties;
 using RecEngine.Engine.Abstractions.Discovery;
 using RecEngine.Engine.Abstractions.FrameStore;
 using RecEngine.Engine.Abstractions.Time;
+using RecEngine.VendorLibs.Basler.Camera;
 using RecEngine.VendorLibs.Basler.Core.Containers;
+using RecEngine.VendorLibs.Basler.Core.FrameStore.LoopDiskBufferFrameStore;
 using RecEngine.VendorLibs.Basler.Core.Providers;
 using RecEngine.VendorLibs.Basler.Core.VideoExport;
 using RecEngine.VendorLibs.Basler.Discovery;
@@ -199,6 +201,38 @@ namespace Ixremex.Tests
         }
 
         [Fact]
+        public async Task ConnectOpensACameraAndAnAlreadyAddedCameraDoesNotStopTheRestOfItsBatch()
+        {
+            Environment.SetEnvironmentVariable("BASLER_STANDIN_CAMERAS", "BATCH-1,BATCH-2");
+            var (first, second) = (BaslerCamera.CreateInstance(new ConnectId("BATCH-1")), BaslerCamera.CreateInstance(new ConnectId("BATCH-2")));
+            using var container = new WorkspaceContainer();
+            ((BaslerCamera)first).Connect();
+            Assert.True(first.IsConnected);
+            first.SetBuffer("BATCH-1", 1, Fps, Width, Height);
+            second.SetBuffer("BATCH-2", 1, Fps, Width, Height);
+
+            container.AddCaptureSockets(new[] { first });
+            container.AddCaptureSockets(new[] { first, second });
+
+            Assert.Equal(2, (await container.GetCurrentFrames(ReTimestamp.Now, CancellationToken.None)).Length);
+            second.Dispose();
+        }
+
+        [Fact]
+        public async Task TheFrameStoreReadsAnAddedFrameBackAndReportsItsExport()
+        {
+            var store = new DiskBufferLoopFrameStore("STORE-" + Guid.NewGuid().ToString("N"), 1, Fps, 4, 2);
+            var pixels = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 };
+            store.Add(new VideoFrame("STORE", "1", pixels, ReTimestamp.FromMilliseconds(5000), 4, 2, 0, 0));
+            var path = Path.Combine(Path.GetTempPath(), "ixremex-store-" + Guid.NewGuid().ToString("N"));
+
+            Assert.Equal(pixels, (await store.Get(ReTimestamp.FromMilliseconds(5400), CancellationToken.None)).Frame);
+            Assert.True(await store.GetRange(new[] { ReTimestamp.FromMilliseconds(5000) }, (_, _) => { }, path, 0));
+            Assert.Equal(pixels, File.ReadAllBytes(path + ".svvf"));
+            store.Dispose();
+        }
+
+        [Fact]
         public void ARedOnlyBayerFrameComesOutAsBgrWithRedInTheThirdByte()
         {
             // BayerRG8 has its red sites on even rows and even columns.
@@ -220,7 +254,7 @@ namespace Ixremex.Tests
             var first = await cameras[0].Get(ReTimestamp.FromMilliseconds(second * 1000), CancellationToken.None);
             var count = (await cameras[0].Get(ReTimestamp.FromMilliseconds(second * 1000 + 999), CancellationToken.None)).Timestamp.AsMilliseconds % 1000;
 
-            await container.SaveFramesToFile("EXPORT-1", new[] { ReTimestamp.FromMilliseconds(second * 1000 + 300) }, (_, _) => { }, path, 0);
+            Assert.True(await container.SaveFramesToFile("EXPORT-1", new[] { ReTimestamp.FromMilliseconds(second * 1000 + 300) }, (_, _) => { }, path, 0));
 
             var metadata = VideoMetadata.Read(path + ".svvf");
             Assert.Equal((count, Width, Height, Fps), (metadata.FramesInBuffer, metadata.Width, metadata.Height, metadata.Fps));

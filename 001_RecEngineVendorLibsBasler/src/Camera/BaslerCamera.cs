@@ -31,6 +31,7 @@ namespace RecEngine.VendorLibs.Basler.Camera
         private long _loopCapacity;
         private CancellationTokenSource _cancellationTokenSource = new();
         private SortedDictionary<long, FpsMetadata> _fpsMetadataLoop = null!;
+        private readonly object _fpsMetadataLoopLock = new();
         private DiskLoopBuffer _diskLoopBuffer = null!;
         private bool _convertionBufferAllocated = false;
         private int _fps, _frameWidth, _frameHeight, _secondsToKeep;
@@ -80,11 +81,16 @@ namespace RecEngine.VendorLibs.Basler.Camera
                 }
 
                 isSuccess = true;
-                result = action();
-
-                if (!alreadyOpened)
+                try
                 {
-                    camera.Close();
+                    result = action();
+                }
+                finally
+                {
+                    if (!alreadyOpened)
+                    {
+                        camera.Close();
+                    }
                 }
             }
             catch (Exception e)
@@ -118,12 +124,13 @@ namespace RecEngine.VendorLibs.Basler.Camera
                     {
                         _camera?.Dispose();
                         _camera = new global::Basler.Pylon.Camera((string)_baslerConnectId);
+                        // Handlers must be attached again on each new camera object. The
+                        // disposed one takes its subscriptions with it. The opened handler goes
+                        // on before Open, which raises it.
+                        _camera.CameraOpened += Configuration.AcquireContinuous;
                         var open = _camera?.Open(2000, TimeoutHandling.Return);
                         if (open == true)
                         {
-                            // Handlers must be attached again on each new camera object. The
-                            // disposed one takes its subscriptions with it.
-                            _camera.CameraOpened += Configuration.AcquireContinuous;
                             _camera.StreamGrabber.ImageGrabbed += StreamGrabberOnImageGrabbed;
                             // The accessor is replaced so that settings go to the new camera
                             // instance.
@@ -223,7 +230,7 @@ namespace RecEngine.VendorLibs.Basler.Camera
 
         public void Connect()
         {
-            if(!IsConnected)
+            if(IsConnected)
                 return;
 
             var open = _camera?.Open(2000, TimeoutHandling.Return);
@@ -255,6 +262,7 @@ namespace RecEngine.VendorLibs.Basler.Camera
             }
             catch (Exception e)
             {
+                UpdateCurrentFps?.Invoke(e.Message);
             }
         }
 
@@ -322,18 +330,19 @@ namespace RecEngine.VendorLibs.Basler.Camera
                     (int)e.GrabResult.PixelTypeValue);
 
                 // When full, the smallest key (the oldest frame) is dropped, so the metadata never
-                // holds more than fps times secondsToKeep entries.
-                if (_fpsMetadataLoop.Count == _loopCapacity)
+                // holds more than fps times secondsToKeep entries. Readers take the same lock, and
+                // the new key is added only once its pixels are in the disk slot.
+                lock (_fpsMetadataLoopLock)
                 {
-                    var first = _fpsMetadataLoop.Keys.First();
-                    _fpsMetadataLoop.Remove(first);
-                }
+                    if (_fpsMetadataLoop.Count == _loopCapacity)
+                    {
+                        var first = _fpsMetadataLoop.Keys.First();
+                        _fpsMetadataLoop.Remove(first);
+                    }
 
-                _fpsMetadataLoop.Add(fpsTempMetadata.Timestamp.AsMilliseconds, fpsTempMetadata);
-                // The disk slot at this offset gets the new pixels, while the metadata removed
-                // above may still point at another slot. Write order here is metadata first, then
-                // pixels.
-                _diskLoopBuffer.AddBlock(fpsTempMetadata.Offset, (byte[])e.GrabResult.PixelData);
+                    _diskLoopBuffer.AddBlock(fpsTempMetadata.Offset, (byte[])e.GrabResult.PixelData);
+                    _fpsMetadataLoop.Add(fpsTempMetadata.Timestamp.AsMilliseconds, fpsTempMetadata);
+                }
 
                 // Previews are throttled to at most one per HandleFrameFrequency milliseconds. The
                 // demosaic and conversion happen on the grab thread.
@@ -399,24 +408,28 @@ namespace RecEngine.VendorLibs.Basler.Camera
             // Export matches whole seconds only. Frames are written in key order, which is capture
             // order within the buffer.
             var secToExport = secondsToExport.Select(s => s.AsSeconds).ToArray();
-            var fpsMetadataForFps = _fpsMetadataLoop.Where(m => secToExport.Contains(m.Key / 1000))
-                .OrderBy(m => m.Key)
-                .Select(m => (m.Value.Offset, m.Value.ImageOrientation, m.Value.PixelType))
-                .Distinct().ToArray();
+            (long Offset, int ImageOrientation, int PixelType)[] fpsMetadataForFps;
+            lock (_fpsMetadataLoopLock)
+                fpsMetadataForFps = _fpsMetadataLoop.Where(m => secToExport.Contains(m.Key / 1000))
+                    .OrderBy(m => m.Key)
+                    .Select(m => (m.Value.Offset, m.Value.ImageOrientation, m.Value.PixelType))
+                    .Distinct().ToArray();
 
             var fileVideoExporter = new FileVideoExporter();
             await fileVideoExporter.Export(
                 new ReadOnlyCollection<(long Offset, int ImageOrientation, int PixelType)>(fpsMetadataForFps),
                 _diskLoopBuffer, _fps, _frameWidth, _frameHeight, rotationDegrees, updateProgress, path);
 
-            return false;
+            return true;
         }
 
         private FpsMetadata FindClosestFps(ReTimestamp timestamp, CancellationToken cancellationToken)
         {
             // This is a linear scan over every stored key. It returns Blank when no frame falls in
             // the requested second.
-            var allFpsOfSecond = _fpsMetadataLoop.Where(k => k.Key / 1000 == timestamp.AsSeconds).Select(k => k.Key).ToArray();
+            long[] allFpsOfSecond;
+            lock (_fpsMetadataLoopLock)
+                allFpsOfSecond = _fpsMetadataLoop.Where(k => k.Key / 1000 == timestamp.AsSeconds).Select(k => k.Key).ToArray();
             if (allFpsOfSecond.Length == 0 || cancellationToken.IsCancellationRequested)
                 return FpsMetadata.Blank;
 
@@ -428,7 +441,8 @@ namespace RecEngine.VendorLibs.Basler.Camera
             var index = (ushort)Math.Round((allFpsOfSecond.Length - 1) * relativeMillisecondsInRange, 0);
             var closest = allFpsOfSecond[index];
             
-            return _fpsMetadataLoop.TryGetValue(closest, out var fpsMetadata) ? fpsMetadata : FpsMetadata.Blank;
+            lock (_fpsMetadataLoopLock)
+                return _fpsMetadataLoop.TryGetValue(closest, out var fpsMetadata) ? fpsMetadata : FpsMetadata.Blank;
         }
 
         public void Dispose()

@@ -20,11 +20,11 @@ namespace RecEngine.VendorLibs.Basler.Core.Containers
         {
             foreach (var camera in cameras)
             {
-                // A camera whose id is already present stops the loop, so later cameras in the
-                // same call are not added.
+                // A camera whose id is already present is skipped; later cameras in the same call
+                // are still added.
                 if (_captureSockets.Any(socket => ((ConnectId<string>)socket.Id).Value == ((ConnectId<string>)camera.Id).Value))
                 {
-                    return;
+                    continue;
                 }
                 
                 _captureSockets.Add(new CaptureSocket(camera));

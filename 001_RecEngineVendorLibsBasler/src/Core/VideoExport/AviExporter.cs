@@ -38,7 +38,7 @@ public class AviExporter
             // For 90 or 270 degrees width and height swap, e.g. 1920x1080 becomes 1080x1920.
             var stream = writer.AddVideoStream(metadata.FrameRotationDegrees % 180 == 0 ? metadata.Width : metadata.Height, metadata.FrameRotationDegrees % 180 == 0 ? metadata.Height : metadata.Width, BitsPerPixel.Bpp24);
 
-            var memoryMappedBuffer = MemoryMappedFile.CreateFromFile(
+            using var memoryMappedBuffer = MemoryMappedFile.CreateFromFile(
                  path: svvfPath,
                  mode: FileMode.Open,
                  mapName: Guid.NewGuid().ToString(),

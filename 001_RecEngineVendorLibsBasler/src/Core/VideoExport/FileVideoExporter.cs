@@ -47,7 +47,7 @@ internal sealed class FileVideoExporter
             frameRotationDegrees: imageRotationDegrees
             ));
 
-        FileStream fs = new FileStream(svvfPath, FileMode.OpenOrCreate, FileAccess.Write);
+        using FileStream fs = new FileStream(svvfPath, FileMode.OpenOrCreate, FileAccess.Write);
         // Pre-sizing makes the file length exactly count * blockSize, also truncating older longer
         // files.
         fs.SetLength(capacity);

@@ -99,16 +99,15 @@ namespace RecEngine.VendorLibs.Basler.Core.FrameStore.LoopDiskBufferFrameStore
                     _fpsMetadataLoop.Remove(oldestKey);
                 }
 
+                Console.WriteLine($"{frame.CameraId} - {frame.Timestamp.AsMilliseconds} - Saving on disk strated");
+
+                // The block is on disk before its index entry, so a reader never finds the entry
+                // ahead of the pixels.
+                _diskLoopBuffer.AddBlock(localOffset, frame.Frame);
+
                 // Add throws if two frames share the same millisecond timestamp.
                 _fpsMetadataLoop.Add(metadata.Timestamp.AsMilliseconds, metadata);
             }
-
-            Console.WriteLine($"{frame.CameraId} - {frame.Timestamp.AsMilliseconds} - Saving on disk strated");
-            
-            // Written outside both locks; a reader can find the index entry before the block is on
-            // disk.
-            _diskLoopBuffer.AddBlock(localOffset, frame.Frame);
-
             
         }
 
@@ -159,7 +158,7 @@ namespace RecEngine.VendorLibs.Basler.Core.FrameStore.LoopDiskBufferFrameStore
                 new ReadOnlyCollection<(long Offset, int ImageOrientation, int PixelType)>(metadata), _diskLoopBuffer,
                 _fps, _frameWidth, _frameHeight, rotationDegrees, updateProgress, path);
 
-            return false;
+            return true;
         }
 
         /// <summary>

@@ -50,10 +50,10 @@ namespace RecEngine.VendorLibs.Basler.Core.FrameStore.LoopDiskBufferFrameStore
             if (_fileStreamDisposed)
                 return;
             
-            // Slot n starts at byte n * blockLength.
-            _fileStream.Seek(offset * _blockLength, SeekOrigin.Begin);
+            // Slot n starts at byte n * blockLength. Writes and reads go to their own position in
+            // the file, so the grab thread and readers do not move one shared stream position.
             // Always writes blockLength bytes, so data must hold at least one full block.
-            _fileStream.Write(data, 0, _blockLength);
+            RandomAccess.Write(_fileStream.SafeFileHandle, new ReadOnlySpan<byte>(data, 0, _blockLength), offset * _blockLength);
         }
 
         public async Task<byte[]> GetBlock(long offset)
@@ -62,8 +62,7 @@ namespace RecEngine.VendorLibs.Basler.Core.FrameStore.LoopDiskBufferFrameStore
                 return Array.Empty<byte>();
             
             var block = new byte[_blockLength];
-            _fileStream.Seek(offset * _blockLength, SeekOrigin.Begin);
-            await _fileStream.ReadAsync(block, 0, _blockLength);
+            await RandomAccess.ReadAsync(_fileStream.SafeFileHandle, block, offset * _blockLength);
             return block;
         }
 
