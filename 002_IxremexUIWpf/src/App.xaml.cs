@@ -19,6 +19,7 @@ using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using Ixremex.UI.Wpf.Services.GC;
 using Newtonsoft.Json;
@@ -109,6 +110,10 @@ namespace Ixremex.UI.Wpf
                 var e = (Exception)args.ExceptionObject;
                 LogError(e);
             };
+            // A fault in a task that nothing awaits reaches LogError too, on the UI thread, once
+            // the task is collected.
+            TaskScheduler.UnobservedTaskException += (sender, args) =>
+                Dispatcher.InvokeAsync(() => LogError(args.Exception));
 
             // Scales the pool minimums, e.g. 8 worker and 8 I/O threads become 80 and 40, so the
             // pool can start that many threads without its usual ramp-up delay.

@@ -250,12 +250,14 @@ namespace Ixremex.Tests
         {
             var (container, cameras, second) = await Record(_ => { }, ("EXPORT-1", 10));
             using var _ = container;
-            var path = Path.Combine(Path.GetTempPath(), "ixremex-export-" + Guid.NewGuid().ToString("N"));
+            // A match folder whose name holds the recording's extension.
+            var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ixremex-export-" + Guid.NewGuid().ToString("N") + ".svvf")).FullName, "clip");
             var first = await cameras[0].Get(ReTimestamp.FromMilliseconds(second * 1000), CancellationToken.None);
             var count = (await cameras[0].Get(ReTimestamp.FromMilliseconds(second * 1000 + 999), CancellationToken.None)).Timestamp.AsMilliseconds % 1000;
 
             Assert.True(await container.SaveFramesToFile("EXPORT-1", new[] { ReTimestamp.FromMilliseconds(second * 1000 + 300) }, (_, _) => { }, path, 0));
 
+            Assert.True(File.Exists(path + ".svvfm"));
             var metadata = VideoMetadata.Read(path + ".svvf");
             Assert.Equal((count, Width, Height, Fps), (metadata.FramesInBuffer, metadata.Width, metadata.Height, metadata.Fps));
             var bytes = File.ReadAllBytes(path + ".svvf");

@@ -26,12 +26,16 @@ namespace Ixremex.UI.Wpf.Behaviors
             return (ICommand)element.GetValue(CommandProperty);
         }
 
+        private static readonly DependencyProperty HandlerAddedProperty =
+            DependencyProperty.RegisterAttached("HandlerAdded", typeof(bool), typeof(MouseLeftButtonDownBehavior), new PropertyMetadata(false));
+
         private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is UIElement element)
+            // The handler is added once, when the element first gets a command; it looks up the
+            // current command when the click happens, so later changes need no other handler.
+            if (d is UIElement element && !(bool)element.GetValue(HandlerAddedProperty))
             {
-                // A handler is added on every change of the property. Each handler looks up the
-                // current command when the click happens.
+                element.SetValue(HandlerAddedProperty, true);
                 element.MouseLeftButtonDown += (object sender, MouseButtonEventArgs args) =>
                 {
                     var command = GetCommand(element);

@@ -12,8 +12,7 @@ namespace Ixremex.UI.Wpf.Helpers
     {
         public static PathGeometry CreateArcGeometry(double usagePercent)
         {
-            // Out-of-range input is clamped, so -5 draws nothing and 150 draws a full-ring
-            // request.
+            // Out-of-range input is clamped, so -5 draws nothing and 150 draws the full ring.
             usagePercent = Math.Max(0, Math.Min(usagePercent, 100)); // Clamp between 0-100%
             var centerX = 60.0;
             var centerY = 60.0;
@@ -21,7 +20,8 @@ namespace Ixremex.UI.Wpf.Helpers
 
             // The arc starts at 12 o'clock.
             var startPoint = new Point(centerX, centerY - radius);
-            var angle = (usagePercent * 360) / 100; // Percentage to degrees
+            // A full turn would end on the start point, so 100% stops just short of it.
+            var angle = Math.Min((usagePercent * 360) / 100, 359.99); // Percentage to degrees
             var angleInRadians = Math.PI / 180 * angle;
 
             // Sin gives X and cos gives Y because the angle runs clockwise from the top and screen
@@ -34,7 +34,7 @@ namespace Ixremex.UI.Wpf.Helpers
             // be requested.
             var largeArc = angle > 180;
 
-            // At 0% and 100% the end point equals the start point, so WPF draws no arc.
+            // At 0% the end point equals the start point, so WPF draws no arc.
             var arcSegment = new ArcSegment
             {
                 Point = endPoint,

@@ -137,22 +137,29 @@ namespace Ixremex.UI.Wpf.ViewModels
             }
 
             FindingCameraInProgress = true;
-            // Empties the list at the start so stale cards are not shown during the search.
-            FoundCameras = new ObservableCollection<FoundCameraCardModel>(Enumerable.Empty<FoundCameraCardModel>());
-            IReadOnlyCollection<PluggedCamera> unassignedCameras = await _cameraService.GetUnassignedPluggedCameras();
-
-            // The list is built separately and assigned once, so the view gets a single collection
-            // replacement rather than a change per card.
-            List<FoundCameraCardModel> list = new List<FoundCameraCardModel>();
-            foreach (PluggedCamera unassignedCamera in unassignedCameras)
+            // The flag is cleared even when the search throws, so a later search can run.
+            try
             {
-                // Each card's command captures its own camera, because a foreach variable is fresh
-                // on each iteration.
-                list.Add(new FoundCameraCardModel(unassignedCamera.DeviceUserId.Value, unassignedCamera.Model, unassignedCamera.Vendor,unassignedCamera.Vendor, unassignedCamera.SerialNumber, unassignedCamera.InterfaceType,
-                    new RelayCommand(_ => OpenAssignCameraToIxremexDialog(unassignedCamera)), GetErrorMessage(unassignedCamera.Fps, unassignedCamera.FrameWidth, unassignedCamera.FrameHeight, unassignedCamera.PixelType)));
+                // Empties the list at the start so stale cards are not shown during the search.
+                FoundCameras = new ObservableCollection<FoundCameraCardModel>(Enumerable.Empty<FoundCameraCardModel>());
+                IReadOnlyCollection<PluggedCamera> unassignedCameras = await _cameraService.GetUnassignedPluggedCameras();
+
+                // The list is built separately and assigned once, so the view gets a single collection
+                // replacement rather than a change per card.
+                List<FoundCameraCardModel> list = new List<FoundCameraCardModel>();
+                foreach (PluggedCamera unassignedCamera in unassignedCameras)
+                {
+                    // Each card's command captures its own camera, because a foreach variable is fresh
+                    // on each iteration.
+                    list.Add(new FoundCameraCardModel(unassignedCamera.DeviceUserId.Value, unassignedCamera.Model, unassignedCamera.Vendor,unassignedCamera.Vendor, unassignedCamera.SerialNumber, unassignedCamera.InterfaceType,
+                        new RelayCommand(_ => OpenAssignCameraToIxremexDialog(unassignedCamera)), GetErrorMessage(unassignedCamera.Fps, unassignedCamera.FrameWidth, unassignedCamera.FrameHeight, unassignedCamera.PixelType)));
+                }
+                FoundCameras = new ObservableCollection<FoundCameraCardModel>(list);
             }
-            FoundCameras = new ObservableCollection<FoundCameraCardModel>(list);
-            FindingCameraInProgress = false;
+            finally
+            {
+                FindingCameraInProgress = false;
+            }
         }
 
         private void OpenAssignCameraToIxremexDialog(PluggedCamera unassignedCamera)

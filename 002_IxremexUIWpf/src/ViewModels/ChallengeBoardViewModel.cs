@@ -620,37 +620,43 @@ namespace Ixremex.UI.Wpf.ViewModels
             ToggleModeVisibility = Visibility.Hidden;
             MakeChallengeVisibility = Visibility.Hidden;
 
-            // The match folder is created even when the time range turns out to hold no frames.
-            var matchDir = EnsureChallengeDirectoryExists(_matchInfo);
-            var exportMetadata = CameraPreviews
-                .Where(c => c.IsMarkedToChallenge)
-                .Select(c =>
-                {
-                    var connectId = c.ConnectId;
-                    return new ExportMetadata(
-                        matchDir,
-                        GenerateFullChallengePath(_matchInfo, matchDir, c.IxremexLabel, DateTime.Now),
-                        connectId, c.ImageRotationDegrees);
-                })
-                .ToArray();
-
-            // Every marked camera is saved with the same timestamps, so the exported clips cover
-            // the same moment. Progress reports are discarded.
-            var timeRange = Player.CountChallengeSecondsRange();
-            if (timeRange.hasAnyFrame)
+            // The flag and the buttons come back even when a save throws.
+            try
             {
-                await Task.WhenAll(exportMetadata.Select(m =>
-                    _workspaceContainer.SaveFramesToFile(
-                        m.ConnectId,
-                        timeRange.timestamps,
-                        (progress, isCompleted) => { },
-                        m.FullFilePathWithoutExtension, m.RotationDegrees)));
-            }
+                // The match folder is created even when the time range turns out to hold no frames.
+                var matchDir = EnsureChallengeDirectoryExists(_matchInfo);
+                var exportMetadata = CameraPreviews
+                    .Where(c => c.IsMarkedToChallenge)
+                    .Select(c =>
+                    {
+                        var connectId = c.ConnectId;
+                        return new ExportMetadata(
+                            matchDir,
+                            GenerateFullChallengePath(_matchInfo, matchDir, c.IxremexLabel, DateTime.Now),
+                            connectId, c.ImageRotationDegrees);
+                    })
+                    .ToArray();
 
-            _challengeExportInProgress = false;
-            ExportProgressVisibility = Visibility.Hidden;
-            ToggleModeVisibility = Visibility.Visible;
-            MakeChallengeVisibility = Visibility.Visible;
+                // Every marked camera is saved with the same timestamps, so the exported clips cover
+                // the same moment. Progress reports are discarded.
+                var timeRange = Player.CountChallengeSecondsRange();
+                if (timeRange.hasAnyFrame)
+                {
+                    await Task.WhenAll(exportMetadata.Select(m =>
+                        _workspaceContainer.SaveFramesToFile(
+                            m.ConnectId,
+                            timeRange.timestamps,
+                            (progress, isCompleted) => { },
+                            m.FullFilePathWithoutExtension, m.RotationDegrees)));
+                }
+            }
+            finally
+            {
+                _challengeExportInProgress = false;
+                ExportProgressVisibility = Visibility.Hidden;
+                ToggleModeVisibility = Visibility.Visible;
+                MakeChallengeVisibility = Visibility.Visible;
+            }
         }
 
         /// <summary>

@@ -226,7 +226,6 @@ public class ManageCameraViewModel : INotifyPropertyChanged
         CurrentPixelType = AllowedPixelType(ixremexAssignedCamera.Preset.PixelType.Value);
         UseInChallenge = ixremexAssignedCamera.UseInChallenge;
 
-        CurrentPixelType = ixremexAssignedCamera.Preset.PixelType.Value;
         AppliedPreset = null;
 
         ApplySettingsToCamera = new AsyncCommand(async _ =>

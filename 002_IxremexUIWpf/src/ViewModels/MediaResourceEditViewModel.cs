@@ -173,9 +173,8 @@ namespace Ixremex.UI.Wpf.ViewModels
             if (mediaResourceId != null)
             {
                 _isEditMode = true;
-                // The load runs on a thread-pool thread, so these property setters raise
-                // PropertyChanged off the UI thread. Id stays null until it completes.
-                Task.Run(() => { LoadMediaResource(mediaResourceId); });
+                // Loaded before the constructor returns, so Save in edit mode always finds Id set.
+                LoadMediaResource(mediaResourceId);
             }
             else
             {

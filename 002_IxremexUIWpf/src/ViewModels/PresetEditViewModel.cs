@@ -97,9 +97,9 @@ namespace Ixremex.UI.Wpf.ViewModels
             if (presetId.HasValue)
             {
                 _isEditMode = true;
-                // Runs on a thread-pool thread. PresetId is null until it completes, and Save in
-                // edit mode reads PresetId.Value.
-                Task.Run(() => LoadPreset(presetId, afterSaveSuccess));
+                // Loaded before the constructor returns, so Save in edit mode, which reads
+                // PresetId.Value, always finds it set.
+                _ = LoadPreset(presetId, afterSaveSuccess);
             }
             else
             {

@@ -257,12 +257,9 @@ namespace Ixremex.UI.Wpf.ViewModels
 
 
                 _isEditMode = true;
-                // Runs off the calling thread, so the constructor returns with all fields empty.
-                // In edit mode Id stays null until LoadScene sets it, and Save reads Id.Value.
-                Task.Run(() =>
-                {
-                    LoadScene(sceneId);
-                });
+                // Loaded before the constructor returns, so Save always finds Id set and a late
+                // load cannot overwrite what the user types.
+                LoadScene(sceneId);
 
             }
             else

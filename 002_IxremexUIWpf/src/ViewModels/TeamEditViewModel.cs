@@ -70,13 +70,13 @@ namespace Ixremex.UI.Wpf.ViewModels
             Guid? teamId = null,
             Func<Task> afterSaveSuccess = null)
         {
-            // In edit mode the team loads on a thread-pool thread. The constructor returns before
-            // Name and Logo are filled, and they arrive later through PropertyChanged. An
-            // exception in the load is not seen by the constructor.
+            // In edit mode the team loads before the constructor returns, so Save finds TeamId
+            // set. An exception in the load stays in the returned task and reaches the app's
+            // error log.
             if (teamId != null)
             {
                 _isEditMode = true;
-                Task.Run(async () => { await LoadTeam(teamId, afterSaveSuccess); });
+                _ = LoadTeam(teamId, afterSaveSuccess);
             }
             else
             {

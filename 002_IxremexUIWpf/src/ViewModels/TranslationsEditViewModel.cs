@@ -98,13 +98,13 @@ namespace Ixremex.UI.Wpf.ViewModels
             Guid? translationsId = null,
             Func<Task> afterSaveSuccess = null)
         {
-            // In edit mode the texts load on a thread-pool thread. The constructor returns before
-            // the fields are filled, and they arrive later through PropertyChanged. An exception
-            // in the load is not seen by the constructor.
+            // In edit mode the texts load before the constructor returns, so Save finds
+            // TranslationsId set. An exception in the load stays in the returned task and
+            // reaches the app's error log.
             if (translationsId != null)
             {
                 _isEditMode = true;
-                Task.Run(async () => { await LoadTranslations(translationsId, afterSaveSuccess); });
+                _ = LoadTranslations(translationsId, afterSaveSuccess);
             }
             else
             {

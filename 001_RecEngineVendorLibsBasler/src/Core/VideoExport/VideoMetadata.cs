@@ -35,9 +35,8 @@ public class VideoMetadata
 
     public static VideoMetadata Read(string svvfPath)
     {
-        // Every ".svvf" occurrence is removed before ".svvfm" is appended, e.g. "a.svvf" becomes
-        // "a.svvfm".
-        var svvfmPath = svvfPath.Replace(".svvf", string.Empty) + ".svvfm";
+        // Only the extension changes, e.g. "a.svvf" becomes "a.svvfm", whatever the folder names.
+        var svvfmPath = Path.ChangeExtension(svvfPath, ".svvfm");
         var bytes = File.ReadAllBytes(svvfmPath);
         var metadata = JsonConvert.DeserializeObject<VideoMetadata>(Encoding.UTF8.GetString(bytes))!;
 
@@ -46,7 +45,7 @@ public class VideoMetadata
 
     public static void Save(string svvfPath, VideoMetadata metadata)
     {
-        var svvfmPath = svvfPath.Replace(".svvf", string.Empty) + ".svvfm";
+        var svvfmPath = Path.ChangeExtension(svvfPath, ".svvfm");
         var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(metadata));
 
         File.WriteAllBytes(svvfmPath, bytes);

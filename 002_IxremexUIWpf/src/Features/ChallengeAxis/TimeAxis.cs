@@ -18,7 +18,7 @@ namespace Ixremex.UI.Wpf.Features.ChallengeAxis;
 public class TimeAxis : INotifyPropertyChanged
 {
     public AxisLoader Loader { get; private set; }
-    public IEnumerable<ReTimestamp> PassedTimestamps => _passedTimestamps.AsEnumerable();
+    public IEnumerable<ReTimestamp> PassedTimestamps { get { lock (_axisLock) return _passedTimestamps.ToArray(); } }
 
     public TimeAxis(int axisLengthSeconds)
     {
@@ -42,15 +42,19 @@ public class TimeAxis : INotifyPropertyChanged
     /// <summary>
     /// Runs on a thread-pool thread, so PropertyChanged is raised there. Order matters: drop the
     /// oldest second when full, prune markers against the new oldest, then append the current
-    /// second.
+    /// second. The seconds and markers are changed and read under one lock, since the UI thread
+    /// adds markers and reads both.
     /// </summary>
     private void UpdateAxis(object? state)
     {
-        RemoveOutOfAxisRangeTimestamps();
-        RemoveOutOfAxisRangeMarkers();
-        AddCurrentTimestampToAxis();
+        lock (_axisLock)
+        {
+            RemoveOutOfAxisRangeTimestamps();
+            RemoveOutOfAxisRangeMarkers();
+            AddCurrentTimestampToAxis();
 
-        Loader.UpdateProgress(_passedTimestamps.Count);
+            Loader.UpdateProgress(_passedTimestamps.Count);
+        }
         OnPropertyChanged(nameof(AxisMarkers));
     }
 
@@ -116,7 +120,8 @@ public class TimeAxis : INotifyPropertyChanged
 
     public void AddMarker(ReTimestamp timestamp, Color color)
     {
-        _markers.Add(new Marker(timestamp, color));
+        lock (_axisLock)
+            _markers.Add(new Marker(timestamp, color));
         OnPropertyChanged(nameof(AxisMarkers));
     }
 
@@ -125,9 +130,15 @@ public class TimeAxis : INotifyPropertyChanged
     /// marker in slot 30 at .500 gives proportion 30500/60000 ≈ 0.508 and x ≈ 301.25.
     /// </summary>
     public IEnumerable<AxisMarker> AxisMarkers
-        => _markers.Select(marker =>
-            new AxisMarker(marker.Timestamp.AsMilliseconds, marker.Color,
-                new PositionInCanvas(_actualUiAxisWidth * CountMarkerPositionProportionOnAxis(marker) - (WidthOfMarkerControl / 2), 0)));
+    {
+        get
+        {
+            lock (_axisLock)
+                return _markers.Select(marker =>
+                    new AxisMarker(marker.Timestamp.AsMilliseconds, marker.Color,
+                        new PositionInCanvas(_actualUiAxisWidth * CountMarkerPositionProportionOnAxis(marker) - (WidthOfMarkerControl / 2), 0))).ToArray();
+        }
+    }
 
     const float WidthOfMarkerControl = 7.5f;
 
@@ -171,6 +182,7 @@ public class TimeAxis : INotifyPropertyChanged
     private readonly List<Marker> _markers;
     private readonly Queue<ReTimestamp> _passedTimestamps;
     private readonly Timer _axisTimer;
+    private readonly object _axisLock = new();
 
     public Action<double> ActualUiAxisWidthUpdated;
 

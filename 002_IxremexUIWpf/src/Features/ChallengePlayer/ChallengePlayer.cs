@@ -65,8 +65,8 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Returns recorded axis seconds around the current second. The current second is added by both
-    /// loops. With seconds 10..20 and current 15, the result is 11,12,13,14,15,15,16,17,18.
+    /// Returns recorded axis seconds around the current second: up to four before it, the current
+    /// one, and up to four after it. With seconds 10..20 and current 15, the result is 11..19.
     /// </summary>
     public (ReTimestamp[] timestamps, bool hasAnyFrame) CountChallengeSecondsRange()
     {
@@ -99,7 +99,7 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
             orderedMarkerRangeValues.Add(ReTimestamp.FromMilliseconds(orderedMarkerSeconds[i] * 1000));
         }
 
-        for (int i = currentMarkerIndex; i < orderedMarkerSeconds.Count && maxRightItems > 0; i++, maxRightItems--)
+        for (int i = currentMarkerIndex + 1; i < orderedMarkerSeconds.Count && maxRightItems > 0; i++, maxRightItems--)
         {
             orderedMarkerRangeValues.Add(ReTimestamp.FromMilliseconds(orderedMarkerSeconds[i] * 1000));
         }
@@ -235,8 +235,8 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Each recorded second fills 999 slots, offsets 0 to 998. With seconds 100 and 101, slots
-    /// 0–998 hold 100000–100998 and slots 999–1997 hold 101000–101998. All remaining slots hold
+    /// Each recorded second fills 1000 slots, offsets 0 to 999. With seconds 100 and 101, slots
+    /// 0–999 hold 100000–100999 and slots 1000–1999 hold 101000–101999. All remaining slots hold
     /// 101999.
     /// </summary>
     private void InitTimestampAxis()
@@ -255,7 +255,7 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
         int i = 0;
         for (int j = 0; j < uniqTimestamps.Length; j++)
         {
-            for (int m = 0; m < 999; m++)
+            for (int m = 0; m < 1000; m++)
             {
                 _millisecondsAxis[i] = uniqTimestamps[j] * 1000 + m;
                 i++;

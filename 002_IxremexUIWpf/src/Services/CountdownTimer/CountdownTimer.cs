@@ -15,7 +15,7 @@ namespace Ixremex.UI.Wpf.Services.CountdownTimer
             // more than once.
             _dispatcherTimer.Tick -= Tick;
             _dispatcherTimer.Tick += new EventHandler(Tick);
-            _dispatcherTimer.Interval = new TimeSpan(0, 0, 5);
+            _dispatcherTimer.Interval = new TimeSpan(0, 0, seconds);
             _dispatcherTimer.Start();
             // The task completes at once, not when the action runs.
             return Task.CompletedTask;

@@ -170,6 +170,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
                                 // Continues when at least one file of the pair still exists.
                                 if(!FileExists(challengePath))
                                 {
+                                    deleteChallengePrompt.Close();
                                     return Task.CompletedTask;
                                 }
 
@@ -177,7 +178,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
                                 // the pair may already be gone.
                                 File.Delete(challengePath);
                                 // Companion path by suffix, e.g. "c1.svvf" becomes "c1.svvfm".
-                                File.Delete(challengePath.Replace(".svvf", ".svvfm"));
+                                File.Delete(Path.ChangeExtension(challengePath, ".svvfm"));
 
                                 RecordedChallengeFromCurrentCatalog = RecordedChallengeFromCurrentCatalog
                                     .Where((o) => o.FullPath != challengePath)
@@ -206,7 +207,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
         {
             // True when either file of the pair exists, so a half-deleted pair can still be
             // removed.
-            return File.Exists(path) || File.Exists(path.Replace(".svvf", ".svvfm"));
+            return File.Exists(path) || File.Exists(Path.ChangeExtension(path, ".svvfm"));
         }
 
         private string GetChallengeFileName(string fullPath)

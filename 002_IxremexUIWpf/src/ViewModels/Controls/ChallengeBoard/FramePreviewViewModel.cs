@@ -427,15 +427,14 @@ namespace Ixremex.UI.Wpf.ViewModels.Controls.ChallengeBoard
 
         private void BroadcastStartedForPreview(object sender, NewBroadcastStarted e) 
         {
-            // Only another camera claiming this tile's split target clears it; every other event,
-            // this tile's own included, sets BroadcastFromThisPreview, and it is never set back to
-            // false otherwise.
+            // Another camera claiming this tile's split target clears it, and this tile's own event
+            // sets BroadcastFromThisPreview; another camera on another target leaves it as it is.
             if (e.BroadcastFromConnectId != this.ConnectId && e.SplitPlayerTarget == SelectedScreenToUpdateFrame)
             {
                 BroadcastFromThisPreview = false;
                 SelectedScreenToUpdateFrame = SplitPlayerTarget.Unselected;
             }
-            else 
+            else if (e.BroadcastFromConnectId == this.ConnectId)
             { 
                 BroadcastFromThisPreview = true;
             }
