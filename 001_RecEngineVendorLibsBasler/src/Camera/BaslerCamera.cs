@@ -329,9 +329,12 @@ namespace RecEngine.VendorLibs.Basler.Camera
                     e.GrabResult.Width, e.GrabResult.Height, (int)e.GrabResult.Orientation,
                     (int)e.GrabResult.PixelTypeValue);
 
+                // The pixels go to disk before their key is added. There is one more disk slot than
+                // kept entries, so no kept entry points at the slot being written.
+                _diskLoopBuffer.AddBlock(fpsTempMetadata.Offset, (byte[])e.GrabResult.PixelData);
+
                 // When full, the smallest key (the oldest frame) is dropped, so the metadata never
-                // holds more than fps times secondsToKeep entries. Readers take the same lock, and
-                // the new key is added only once its pixels are in the disk slot.
+                // holds more than fps times secondsToKeep entries. Readers take the same lock.
                 lock (_fpsMetadataLoopLock)
                 {
                     if (_fpsMetadataLoop.Count == _loopCapacity)
@@ -340,7 +343,6 @@ namespace RecEngine.VendorLibs.Basler.Camera
                         _fpsMetadataLoop.Remove(first);
                     }
 
-                    _diskLoopBuffer.AddBlock(fpsTempMetadata.Offset, (byte[])e.GrabResult.PixelData);
                     _fpsMetadataLoop.Add(fpsTempMetadata.Timestamp.AsMilliseconds, fpsTempMetadata);
                 }
 

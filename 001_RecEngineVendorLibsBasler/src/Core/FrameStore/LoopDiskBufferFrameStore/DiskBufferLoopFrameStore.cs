@@ -89,6 +89,8 @@ namespace RecEngine.VendorLibs.Basler.Core.FrameStore.LoopDiskBufferFrameStore
             var metadata = new FpsMetadata(localOffset, frame.Timestamp, frame.CameraId, frame.FrameId, frame.Width,
                 frame.Height, frame.ImageOrientation, frame.PixelType);
 
+            Console.WriteLine($"{frame.CameraId} - {frame.Timestamp.AsMilliseconds} - Saving on disk strated");
+
             lock (_fpsMetadataLoopLockObject)
             {
                 // Index size is kept at capacity by dropping the smallest, i.e. earliest,
@@ -99,10 +101,8 @@ namespace RecEngine.VendorLibs.Basler.Core.FrameStore.LoopDiskBufferFrameStore
                     _fpsMetadataLoop.Remove(oldestKey);
                 }
 
-                Console.WriteLine($"{frame.CameraId} - {frame.Timestamp.AsMilliseconds} - Saving on disk strated");
-
-                // The block is on disk before its index entry, so a reader never finds the entry
-                // ahead of the pixels.
+                // The slot's old entry is gone, and the block is on disk before its new entry, so a
+                // reader never finds an entry ahead of its pixels.
                 _diskLoopBuffer.AddBlock(localOffset, frame.Frame);
 
                 // Add throws if two frames share the same millisecond timestamp.
