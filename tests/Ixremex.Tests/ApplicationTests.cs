@@ -18,7 +18,7 @@ using Xunit;
 namespace Ixremex.Tests
 {
     /// <summary>
-    /// The jobs of part 003, each through its own store in the shared ApplicationData folder.
+    /// The jobs of Ixremex.Application, each through its own store in the shared ApplicationData folder.
     /// </summary>
     [Collection("ApplicationData")]
     public class ApplicationTests
