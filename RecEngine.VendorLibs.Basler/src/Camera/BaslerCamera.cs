@@ -33,7 +33,7 @@ namespace RecEngine.VendorLibs.Basler.Camera
         private SortedDictionary<long, FpsMetadata> _fpsMetadataLoop = null!;
         private readonly object _fpsMetadataLoopLock = new();
         private DiskLoopBuffer _diskLoopBuffer = null!;
-        private bool _convertionBufferAllocated = false;
+        private bool _conversionBufferAllocated = false;
         private int _fps, _frameWidth, _frameHeight, _secondsToKeep;
         private ReTimestamp _lastFpsTimestamp = ReTimestamp.Blank;
         private ReTimestamp _lastTimestamp;
@@ -93,7 +93,7 @@ namespace RecEngine.VendorLibs.Basler.Camera
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 isSuccess = false;
                 result = default!;
@@ -151,7 +151,7 @@ namespace RecEngine.VendorLibs.Basler.Camera
                         }
 
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         Console.WriteLine("Camera physically disconnected");
                     }
@@ -175,7 +175,7 @@ namespace RecEngine.VendorLibs.Basler.Camera
             _loopCapacity = (long)fps * secondsToKeep;
             _loopWriterOffset = 0;
             GC.AddMemoryPressure(_frameWidth * _frameHeight * 3);
-            _convertionBufferAllocated = true;
+            _conversionBufferAllocated = true;
             _fpsMetadataLoop = new SortedDictionary<long, FpsMetadata>();
             // Each block is width × height bytes, which is one byte per pixel of the raw frame.
             _diskLoopBuffer = new DiskLoopBuffer(frameWidth * frameHeight, _loopCapacity, bufferUniqueName, "temp");
@@ -233,7 +233,7 @@ namespace RecEngine.VendorLibs.Basler.Camera
             if(IsConnected)
                 return;
 
-            var open = _camera?.Open(2000, TimeoutHandling.Return);
+            _camera?.Open(2000, TimeoutHandling.Return);
         }
 
         public void Disconnect()
@@ -460,7 +460,7 @@ namespace RecEngine.VendorLibs.Basler.Camera
 
             _diskLoopBuffer?.Dispose();
             // The flag makes sure pressure is removed only if SetBuffer added it.
-            if (_convertionBufferAllocated)
+            if (_conversionBufferAllocated)
                 GC.RemoveMemoryPressure(_frameWidth * _frameHeight * 3);
 
             _camera?.Dispose();

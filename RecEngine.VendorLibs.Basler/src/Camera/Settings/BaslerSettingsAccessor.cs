@@ -57,7 +57,7 @@ namespace RecEngine.VendorLibs.Basler.Camera.Settings
                 return new FpsProperty(PropertyGetResult.NotSupported);
             }
             , out bool IsSuccessful
-            , out FpsProperty FpsSettings);
+            , out FpsProperty fps);
 
 
 
@@ -69,7 +69,7 @@ namespace RecEngine.VendorLibs.Basler.Camera.Settings
             {
                 return new FpsProperty(PropertyGetResult.Failed);
             }
-            return FpsSettings;
+            return fps;
         }
 
 
@@ -145,13 +145,13 @@ namespace RecEngine.VendorLibs.Basler.Camera.Settings
                 return new GainProperty( PropertyGetResult.NotSupported);
             }
             , out bool IsSuccessful
-            , out GainProperty resultCode);
+            , out GainProperty gain);
 
             if(IsSuccessful == false)
             {
                 return new GainProperty(PropertyGetResult.Failed);
             }
-            return resultCode;
+            return gain;
         }
 
         public PropertySetResult SetGain(GainProperty gain)
@@ -212,13 +212,13 @@ namespace RecEngine.VendorLibs.Basler.Camera.Settings
                 return (new ExposureTimeProperty(PropertyGetResult.NotSupported));
             }
             , out bool IsSuccessful
-            , out ExposureTimeProperty resultCode);
+            , out ExposureTimeProperty exposureTime);
 
             if(IsSuccessful == false)
             {
                 return new ExposureTimeProperty(PropertyGetResult.Failed);
             }
-            return resultCode;
+            return exposureTime;
 
 
         }
@@ -283,13 +283,13 @@ namespace RecEngine.VendorLibs.Basler.Camera.Settings
                 return (new LightSourcePresetProperty(PropertyGetResult.NotSupported));
             }
             , out bool IsSuccessful
-            , out LightSourcePresetProperty resultCode);
+            , out LightSourcePresetProperty lightSourcePreset);
 
             if(IsSuccessful == false )
             {
                 return new LightSourcePresetProperty(PropertyGetResult.Failed);
             }
-            return resultCode;
+            return lightSourcePreset;
 
 
         }
@@ -345,13 +345,13 @@ namespace RecEngine.VendorLibs.Basler.Camera.Settings
                 return new FrameWidthProperty(PropertyGetResult.NotSupported);
             }
             , out bool IsSuccessful
-            , out FrameWidthProperty resultCode);
+            , out FrameWidthProperty frameWidth);
 
             if(IsSuccessful == false)
             {
                 return new FrameWidthProperty(PropertyGetResult.Failed);
             }
-            return resultCode;
+            return frameWidth;
         }
 
         public FrameHeightProperty GetFrameHeight()
@@ -370,13 +370,13 @@ namespace RecEngine.VendorLibs.Basler.Camera.Settings
                 return new FrameHeightProperty(PropertyGetResult.NotSupported);
             }
             , out bool IsSuccessful
-            , out FrameHeightProperty resultCode);
+            , out FrameHeightProperty frameHeight);
             
             if(IsSuccessful==false)
             {
                 return new FrameHeightProperty(PropertyGetResult.Failed);
             }
-            return resultCode; 
+            return frameHeight; 
         }
 
 
@@ -400,28 +400,28 @@ namespace RecEngine.VendorLibs.Basler.Camera.Settings
                 return new DeviceUserIdProperty(PropertyGetResult.NotSupported);
             }
             , out bool IsSuccessful
-            , out DeviceUserIdProperty resultCode);
+            , out DeviceUserIdProperty deviceUserId);
 
             if(IsSuccessful == false)
             {
                 return new DeviceUserIdProperty(PropertyGetResult.Failed);
             }
-            return resultCode;
+            return deviceUserId;
         }
 
         public PixelTypeProperty GetPixelType()
         {
             BaslerCamera.OpenCameraIfNeededToPerform(_camera, () =>
             {
-                var pixelFormatPlateForm = _camera.Parameters[PLCamera.PixelFormat];
+                var pixelFormatParameter = _camera.Parameters[PLCamera.PixelFormat];
                 // A null indexer result is treated as NotSupported, so any other outcome of the
                 // lookup goes on to list the formats.
-                if (pixelFormatPlateForm == null)
+                if (pixelFormatParameter == null)
                 {
                     return new PixelTypeProperty(PropertyGetResult.NotSupported);
                 }
 
-                var pixelFormats = pixelFormatPlateForm.GetAllValues();
+                var pixelFormats = pixelFormatParameter.GetAllValues();
 
                 List<string> supportedPixelFormats = new List<string>();
 
@@ -430,16 +430,14 @@ namespace RecEngine.VendorLibs.Basler.Camera.Settings
                 // reported even if it is not in that filtered list.
                 foreach (var pixelFormat in pixelFormats)
                 {
-                    if (pixelFormatPlateForm.CanSetValue(pixelFormat))
+                    if (pixelFormatParameter.CanSetValue(pixelFormat))
                     {
                         supportedPixelFormats.Add(pixelFormat);
                     }
                 }
 
 
-                var pixelTypeProperty = new PixelTypeProperty(pixelFormatPlateForm.GetValue(), supportedPixelFormats);
-
-                return pixelTypeProperty;
+                return new PixelTypeProperty(pixelFormatParameter.GetValue(), supportedPixelFormats);
             }
             , out bool IsSuccessful
             , out PixelTypeProperty pixelType);

@@ -22,7 +22,7 @@ namespace RecEngine.VendorLibs.Basler.Core.Containers
             {
                 // A camera whose id is already present is skipped; later cameras in the same call
                 // are still added.
-                if (_captureSockets.Any(socket => ((ConnectId<string>)socket.Id).Value == ((ConnectId<string>)camera.Id).Value))
+                if (_captureSockets.Any(socket => socket.Id.Value == camera.Id.Value))
                 {
                     continue;
                 }
@@ -86,7 +86,7 @@ namespace RecEngine.VendorLibs.Basler.Core.Containers
             var captureSocket = _captureSockets.SingleOrDefault(cs => (string)cs.Id == connectId);
 
             if (captureSocket == null)
-                return await Task.FromResult(false);
+                return false;
 
             return await captureSocket.SaveFramesToFile(secondsToExport, updateProgress, path, rotationDegrees);
         }
@@ -94,9 +94,9 @@ namespace RecEngine.VendorLibs.Basler.Core.Containers
         private int? GetSocketIndex(ConnectId connectId)
         {
             var index = _captureSockets
-                .FindIndex(socket => ((ConnectId<string>)socket.Id).Equals((ConnectId<string>)connectId));
+                .FindIndex(socket => socket.Id.Equals(connectId));
 
-            return index < 0 ? (int?)null : index;
+            return index < 0 ? null : index;
         }
 
         /// <summary>

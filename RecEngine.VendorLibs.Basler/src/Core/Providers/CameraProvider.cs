@@ -49,7 +49,7 @@ public sealed class CameraProvider : ICameraProvider
                     return (false, null);
             }
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             return (false, null);
         }
