@@ -17,7 +17,7 @@ namespace Ixremex.Application.Providers
     {
         private const string IxremexDataDirectory = "IXREMEX";
         private const string ChallengeDataDirectory = "Challenge";
-        private const string ResourcesDirectory = "Presets";
+        private const string PresetsDirectory = "Presets";
         private const string PresetsFileName = "presets.bin";
         private static readonly string AppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
@@ -70,7 +70,7 @@ namespace Ixremex.Application.Providers
                 SaveToDisk(Enumerable.Empty<PresetEntity>());
             }
 
-            EnsureFolderStructureExists(Path.Combine(AppDataPath, IxremexDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, ResourcesDirectory));
+            EnsureFolderStructureExists(Path.Combine(AppDataPath, IxremexDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, PresetsDirectory));
 
             // Each step undoes the matching step in SaveToDisk in reverse order: UTF-8 bytes to
             // text, the helper back to JSON, then JSON to entities.
@@ -86,7 +86,7 @@ namespace Ixremex.Application.Providers
         {
             string filePath = GetPresetsFilePath();
 
-            EnsureFolderStructureExists(Path.Combine(AppDataPath, IxremexDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, ResourcesDirectory));
+            EnsureFolderStructureExists(Path.Combine(AppDataPath, IxremexDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, PresetsDirectory));
 
             // A null list is stored as an empty array, so the file always holds an array.
             var jsonRaw = Newtonsoft.Json.JsonConvert.SerializeObject(presets ?? Enumerable.Empty<PresetEntity>());
@@ -99,10 +99,10 @@ namespace Ixremex.Application.Providers
 
         private static string GetPresetsFilePath()
         {
-            return Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, ResourcesDirectory, PresetsFileName);
+            return Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, PresetsDirectory, PresetsFileName);
         }
 
-        private static void EnsureFolderStructureExists(string ixremexDataDirectoryPath, string challengeDirectoryPath, string resourcesDataDirectory)
+        private static void EnsureFolderStructureExists(string ixremexDataDirectoryPath, string challengeDirectoryPath, string presetsDirectory)
         {
             if (!Directory.Exists(ixremexDataDirectoryPath))
             {
@@ -114,9 +114,9 @@ namespace Ixremex.Application.Providers
                 Directory.CreateDirectory(challengeDirectoryPath);
             }
 
-            if (!Directory.Exists(resourcesDataDirectory))
+            if (!Directory.Exists(presetsDirectory))
             {
-                Directory.CreateDirectory(resourcesDataDirectory);
+                Directory.CreateDirectory(presetsDirectory);
             }
         }
 

@@ -16,7 +16,7 @@ namespace Ixremex.Application.Providers
     {
         private const string IxremexDataDirectory = "IXREMEX";
         private const string ChallengeDataDirectory = "Challenge";
-        private const string ResourcesDirectory = "Translations";
+        private const string TranslationsDirectory = "Translations";
         private const string TranslationsFileName = "translations.bin";
         private static readonly string AppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
@@ -35,25 +35,25 @@ namespace Ixremex.Application.Providers
         /// </summary>
         public static void AddOrUpdate(TranslationsEntity translations)
         {
-            var translations2 = GetAll().ToList();
-            var existing = translations2.FindIndex(c => c.Id == translations.Id);
+            var allTranslations = GetAll().ToList();
+            var existing = allTranslations.FindIndex(c => c.Id == translations.Id);
 
             if (existing == -1)
             {
-                translations2.Add(translations);
+                allTranslations.Add(translations);
             }
             else
             {
-                var prev = translations2.First(t => t.Id == translations.Id);
+                var prev = allTranslations.First(t => t.Id == translations.Id);
                 prev.Name = translations.Name;
                 prev.Language = translations.Language;
                 prev.PlaceholderChallengeInProgress = translations.PlaceholderChallengeInProgress;
                 prev.ChallengeOutcomeSuccessful = translations.ChallengeOutcomeSuccessful;
                 prev.ChallengeOutcomeUnsuccessful = translations.ChallengeOutcomeUnsuccessful;
-                translations2[existing] = prev;
+                allTranslations[existing] = prev;
             }
 
-            SaveToDisk(translations2);
+            SaveToDisk(allTranslations);
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace Ixremex.Application.Providers
                 SaveToDisk(Enumerable.Empty<TranslationsEntity>());
             }
 
-            EnsureFolderStructureExists(Path.Combine(AppDataPath, IxremexDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, ResourcesDirectory));
+            EnsureFolderStructureExists(Path.Combine(AppDataPath, IxremexDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, TranslationsDirectory));
 
             // Reverses SaveToDisk: UTF-8 bytes to text, the helper back to JSON, then JSON to
             // entities.
@@ -85,7 +85,7 @@ namespace Ixremex.Application.Providers
         {
             string filePath = GetTranslationsFilePath();
 
-            EnsureFolderStructureExists(Path.Combine(AppDataPath, IxremexDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, ResourcesDirectory));
+            EnsureFolderStructureExists(Path.Combine(AppDataPath, IxremexDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory), Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, TranslationsDirectory));
 
             // A null argument is stored as an empty array, so the file always deserializes to a
             // list.
@@ -99,10 +99,10 @@ namespace Ixremex.Application.Providers
 
         private static string GetTranslationsFilePath()
         {
-            return Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, ResourcesDirectory, TranslationsFileName);
+            return Path.Combine(AppDataPath, IxremexDataDirectory, ChallengeDataDirectory, TranslationsDirectory, TranslationsFileName);
         }
 
-        private static void EnsureFolderStructureExists(string ixremexDataDirectoryPath, string challengeDirectoryPath, string resourcesDataDirectory)
+        private static void EnsureFolderStructureExists(string ixremexDataDirectoryPath, string challengeDirectoryPath, string translationsDirectory)
         {
             if (!Directory.Exists(ixremexDataDirectoryPath))
             {
@@ -114,9 +114,9 @@ namespace Ixremex.Application.Providers
                 Directory.CreateDirectory(challengeDirectoryPath);
             }
 
-            if (!Directory.Exists(resourcesDataDirectory))
+            if (!Directory.Exists(translationsDirectory))
             {
-                Directory.CreateDirectory(resourcesDataDirectory);
+                Directory.CreateDirectory(translationsDirectory);
             }
         }
 

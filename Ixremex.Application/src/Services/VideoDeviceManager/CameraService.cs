@@ -170,25 +170,25 @@ namespace Ixremex.Application.Services.VideoDeviceManager
                 // run on the calling thread.
                 var pluggedCameras = await Task.Run(() => _cameraProvider.FindCameras());
 
-                var camera = pluggedCameras.FirstOrDefault(c => c.SerialNumber == serialNumber);
-                if (camera is null) return null;
+                var pluggedCamera = pluggedCameras.FirstOrDefault(c => c.SerialNumber == serialNumber);
+                if (pluggedCamera is null) return null;
 
                 // Get Recengine camera connection instance
-                var (success, pluggedCamera) = _cameraProvider.GetCameraInstance(new ConnectId(serialNumber), "basler");
-                var fps = pluggedCamera.SettingsAccessor.GetFps();
-                var frameWidth = pluggedCamera.SettingsAccessor.GetFrameWidth();
-                var frameHeight = pluggedCamera.SettingsAccessor.GetFrameHeight();
-                var deviceUserId = pluggedCamera.SettingsAccessor.GetDeviceUserId();
-                var pixelType = pluggedCamera.SettingsAccessor.GetPixelType();
+                var (success, camera) = _cameraProvider.GetCameraInstance(new ConnectId(serialNumber), "basler");
+                var fps = camera.SettingsAccessor.GetFps();
+                var frameWidth = camera.SettingsAccessor.GetFrameWidth();
+                var frameHeight = camera.SettingsAccessor.GetFrameHeight();
+                var deviceUserId = camera.SettingsAccessor.GetDeviceUserId();
+                var pixelType = camera.SettingsAccessor.GetPixelType();
 
                 // The serial number fills both the first and the fifth argument, as in
                 // GetPluggedCameras.
                 var updatedCamera = new PluggedCamera(
-                    camera.SerialNumber,
-                    camera.InterfaceType,
-                    camera.Model,
-                    camera.Vendor,
-                    camera.SerialNumber,
+                    pluggedCamera.SerialNumber,
+                    pluggedCamera.InterfaceType,
+                    pluggedCamera.Model,
+                    pluggedCamera.Vendor,
+                    pluggedCamera.SerialNumber,
                     fps,
                     frameWidth,
                     frameHeight,
@@ -196,7 +196,7 @@ namespace Ixremex.Application.Services.VideoDeviceManager
                     pixelType
                 );
 
-                pluggedCamera.Dispose();
+                camera.Dispose();
 
                 return updatedCamera;
             }

@@ -93,9 +93,7 @@ public static class IxremexCameraStore
 
         var unwrappedJson = BinaryStringHelper.ConvertBinaryToString(text);
 
-        var store = JsonConvert.DeserializeObject<IxremexAssignedCamera>(unwrappedJson);
-                
-        return store;
+        return JsonConvert.DeserializeObject<IxremexAssignedCamera>(unwrappedJson);
     }
 
     private static byte[] EncodeCameraData(IxremexAssignedCamera ixremexAssignedCamera)
@@ -113,14 +111,14 @@ public static class IxremexCameraStore
     /// </summary>
     private static string GetIxremexAssignedCameraFilePath(string serialNumber)
     {
-        var serial = $"basler-{serialNumber}.bin".ToLowerInvariant();
+        var fileName = $"basler-{serialNumber}.bin".ToLowerInvariant();
 
         return Path.Combine(
             AppDataPath,
             IxremexDataDirectory,
             ChallengeDataDirectory,
             CamerasDataDirectory,
-            serial);
+            fileName);
     }
     
     private static void SaveToDisk(string serialNumber, IxremexAssignedCamera ixremexAssignedCamera)

@@ -136,7 +136,7 @@ public static class DecisionStore
     /// <summary>
     /// Writes the reverse of the read path: JSON, then the helper's encoding, then UTF-8 bytes.
     /// </summary>
-    private static void SaveToDisk(IEnumerable<DecisionGroup> decisions)
+    private static void SaveToDisk(IEnumerable<DecisionGroup> decisionGroups)
     {
         var path = GetDecisionsFilePath();
 
@@ -154,7 +154,7 @@ public static class DecisionStore
                 ChallengeDataDirectory,
                 ResourcesDirectory));
 
-        var unWrappedJson = JsonConvert.SerializeObject(decisions ?? Enumerable.Empty<DecisionGroup>());
+        var unWrappedJson = JsonConvert.SerializeObject(decisionGroups ?? Enumerable.Empty<DecisionGroup>());
 
         var json = BinaryStringHelper.ConvertStringToBinary(unWrappedJson);
 

@@ -45,7 +45,7 @@ public class MediaResourceStore
                 // makes the add fail.
                 File.Copy(mediaResource.Path, Path.Combine(GetMediaResourcesDirectoryPath(), mediaResource.Id + mediaResource.Extension));
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return (false, "Could not copy file");
             }
@@ -93,7 +93,7 @@ public class MediaResourceStore
         {
             File.Delete(Path.Combine(GetMediaResourcesDirectoryPath(), existing.Id + existing.Extension));
         }
-        catch (Exception e) { }
+        catch (Exception) { }
     }
 
     private static IEnumerable<MediaResource> DecodeFromDisk()
@@ -121,9 +121,7 @@ public class MediaResourceStore
         // Path is rebuilt from Id and Extension on each read, whatever value was stored.
         foreach (var mediaResource in list)
         {
-            var filePath = Path.Combine(GetMediaResourcesDirectoryPath(), mediaResource.Id + mediaResource.Extension);
-
-            mediaResource.Path = filePath;
+            mediaResource.Path = Path.Combine(GetMediaResourcesDirectoryPath(), mediaResource.Id + mediaResource.Extension);
         }
 
         return list;
