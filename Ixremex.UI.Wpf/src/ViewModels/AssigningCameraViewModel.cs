@@ -232,14 +232,14 @@ public class AssigningCameraViewModel : INotifyPropertyChanged
 
             // Width and height are cast to int for the camera, and pixel type is the current
             // allowed one, not a preset value.
-            var reasult = await Task.Run(async () => await _cameraService.ApplyAndPersistSettingsToCamera(SerialNumber, new CameraSettingsToApply(new FpsProperty(SelectedPreset.Fps), true,
+            var result = await Task.Run(async () => await _cameraService.ApplyAndPersistSettingsToCamera(SerialNumber, new CameraSettingsToApply(new FpsProperty(SelectedPreset.Fps), true,
                 new FrameWidthProperty((int)SelectedPreset.FrameWidth), true,
                 new FrameHeightProperty((int)SelectedPreset.FrameHeight), true,
                 new PixelTypeProperty(CurrentPixelType), true)));
 
             // Only Success refreshes the camera. Failed and CameraConnectionFailed report a
             // failure, and any other result leaves the message set at the start.
-            if(reasult == ApplySettingsToCameraResults.Success)
+            if(result == ApplySettingsToCameraResults.Success)
             {
                 var pluggedCamera = await Task.Run(async () => await _cameraService.GetCamera(SerialNumber));
 
@@ -270,7 +270,7 @@ public class AssigningCameraViewModel : INotifyPropertyChanged
                     ValidationMessage = "Failed to get info form the camera";
                 }
             }
-            if (reasult == ApplySettingsToCameraResults.Failed || reasult == ApplySettingsToCameraResults.CameraConnectionFailed)
+            if (result == ApplySettingsToCameraResults.Failed || result == ApplySettingsToCameraResults.CameraConnectionFailed)
             {
                 ValidationMessage = "Failed to apply preset";
                 PresetAppliedToCamera = false;

@@ -261,18 +261,18 @@ namespace Ixremex.UI.Wpf.ViewModels
         /// <summary>
         /// Bound ratio string for the main preview; it is flipped by SplitScreenEnabled.
         /// </summary>
-        private string _mainStreamAspectRation = "16:9";
+        private string _mainStreamAspectRatio = "16:9";
 
-        public string MainStreamAspectRation
+        public string MainStreamAspectRatio
         {
-            get => _mainStreamAspectRation;
+            get => _mainStreamAspectRatio;
             set
             {
                 // Raises PropertyChanged only on a real change, so repeated toggles to the same
                 // ratio stay quiet.
-                if (_mainStreamAspectRation != value)
+                if (_mainStreamAspectRatio != value)
                 {
-                    _mainStreamAspectRation = value;
+                    _mainStreamAspectRatio = value;
                     OnPropertyChanged();
                 }
             }
@@ -291,9 +291,9 @@ namespace Ixremex.UI.Wpf.ViewModels
                 _splitScreenEnabled = value;
 
                 if (_splitScreenEnabled)
-                    MainStreamAspectRation = "9:16";
+                    MainStreamAspectRatio = "9:16";
                 else
-                    MainStreamAspectRation = "16:9";
+                    MainStreamAspectRatio = "16:9";
 
                 StreamPresenter.SetSplitScreenEnabled(value);
                 // SplitScreenSecondPreviewLength is computed from this flag, so the view must be

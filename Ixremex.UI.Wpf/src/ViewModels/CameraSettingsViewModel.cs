@@ -246,9 +246,9 @@ namespace Ixremex.UI.Wpf.ViewModels
             }
         }
 
-        public CameraSettingsViewModel(IRecEngineCamera cameraAccessor, Action<ushort> imageRotationChanged)
+        public CameraSettingsViewModel(IRecEngineCamera camera, Action<ushort> imageRotationChanged)
         {
-            _camera = cameraAccessor;
+            _camera = camera;
             // LoadSettings runs before ImageRotationChanged and Save are assigned. It uses
             // neither, so this order holds.
             LoadSettings();

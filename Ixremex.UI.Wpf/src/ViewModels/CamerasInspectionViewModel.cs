@@ -119,8 +119,8 @@ public class CamerasInspectionViewModel : INotifyPropertyChanged
         // collection and properties below are updated on it.
         var cameras = await Task.Run(async () => await _cameraService.GetAllCamerasForChallenge().ConfigureAwait(false));
  
-        var camersCount = cameras.Count;
-        var connectedCamersCount = cameras.Count(camera => camera.IsConnected);
+        var camerasCount = cameras.Count;
+        var connectedCamerasCount = cameras.Count(camera => camera.IsConnected);
         
         // The list is rebuilt from scratch on every reload, so a camera that is no longer assigned
         // disappears.
@@ -130,7 +130,7 @@ public class CamerasInspectionViewModel : INotifyPropertyChanged
         {
             var serialNumber = camera.Camera.SerialNumber;
             var userDefinedName = camera.Camera.UserDefinedName;
-            var renmerelId = camera.Camera.Model;
+            var model = camera.Camera.Model;
             // Vendor is the same fixed text for every card.
             var vendor = "Basler";
             var interfaceType = camera.Camera.InterfaceType;
@@ -144,7 +144,7 @@ public class CamerasInspectionViewModel : INotifyPropertyChanged
                 connectId: serialNumber,
                 userDefinedName: userDefinedName,
                 interfaceType: interfaceType,
-                model: renmerelId,
+                model: model,
                 vendor: vendor,
                 cameraFps: fps,
                 cameraFrameWidth: frameWidth,
@@ -159,9 +159,9 @@ public class CamerasInspectionViewModel : INotifyPropertyChanged
 
         // Counts come from the same snapshot as the cards, for example "plugged: 3/4" when one of
         // four cameras is disconnected.
-        WindowTitle = $"Cameras inspection (plugged: {connectedCamersCount}/{camersCount})";
+        WindowTitle = $"Cameras inspection (plugged: {connectedCamerasCount}/{camerasCount})";
         // With no assigned cameras there is nothing to record, so starting stays disabled.
-        CanStartMatch = camersCount > 0 && connectedCamersCount == camersCount;
+        CanStartMatch = camerasCount > 0 && connectedCamerasCount == camerasCount;
     }
     
     public event PropertyChangedEventHandler PropertyChanged;

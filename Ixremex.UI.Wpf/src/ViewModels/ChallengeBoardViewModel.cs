@@ -627,14 +627,10 @@ namespace Ixremex.UI.Wpf.ViewModels
                 var matchDir = EnsureChallengeDirectoryExists(_matchInfo);
                 var exportMetadata = CameraPreviews
                     .Where(c => c.IsMarkedToChallenge)
-                    .Select(c =>
-                    {
-                        var connectId = c.ConnectId;
-                        return new ExportMetadata(
-                            matchDir,
-                            GenerateFullChallengePath(_matchInfo, matchDir, c.IxremexLabel, DateTime.Now),
-                            connectId, c.ImageRotationDegrees);
-                    })
+                    .Select(c => new ExportMetadata(
+                        matchDir,
+                        GenerateFullChallengePath(_matchInfo, matchDir, c.IxremexLabel, DateTime.Now),
+                        c.ConnectId, c.ImageRotationDegrees))
                     .ToArray();
 
                 // Every marked camera is saved with the same timestamps, so the exported clips cover

@@ -238,7 +238,7 @@ public class ManageCameraViewModel : INotifyPropertyChanged
             // The camera call runs on the thread pool to keep the UI responsive. All four settings
             // are flagged to be applied.
             var resultStatus = await Task.Run(() => _cameraService.ApplyAndPersistSettingsToCamera(SerialNumber, new CameraSettingsToApply(
-                new FpsProperty((double)SelectedPreset.Fps), true,
+                new FpsProperty(SelectedPreset.Fps), true,
                 new FrameWidthProperty(SelectedPreset.FrameWidth), true,
                 new FrameHeightProperty(SelectedPreset.FrameHeight), true,
                 new PixelTypeProperty(CurrentPixelType), true)));
@@ -251,12 +251,12 @@ public class ManageCameraViewModel : INotifyPropertyChanged
                 ixremexAssignedCamera.Preset = new CameraPreset
                 {
                     Name = AppliedPreset.Name,
-                    Fps = new FpsProperty(IxremexAssignedCamera.Preset.Fps.MinValue, (double)AppliedPreset.Fps, IxremexAssignedCamera.Preset.Fps.MaxValue),
+                    Fps = new FpsProperty(IxremexAssignedCamera.Preset.Fps.MinValue, AppliedPreset.Fps, IxremexAssignedCamera.Preset.Fps.MaxValue),
                     FrameWidth = new FrameWidthProperty(IxremexAssignedCamera.Preset.FrameWidth.MinValue, AppliedPreset.FrameWidth, IxremexAssignedCamera.Preset.FrameWidth.MaxValue),
                     FrameHeight = new FrameHeightProperty(IxremexAssignedCamera.Preset.FrameHeight.MinValue, AppliedPreset.FrameHeight, IxremexAssignedCamera.Preset.FrameHeight.MaxValue),
                     PixelType = new PixelTypeProperty(CurrentPixelType, SupportedPixelTypes)
                 };
-                IxremexAssignedCamera.Preset.Fps = new FpsProperty(IxremexAssignedCamera.Preset.Fps.MinValue, (double)AppliedPreset.Fps, IxremexAssignedCamera.Preset.Fps.MaxValue);
+                IxremexAssignedCamera.Preset.Fps = new FpsProperty(IxremexAssignedCamera.Preset.Fps.MinValue, AppliedPreset.Fps, IxremexAssignedCamera.Preset.Fps.MaxValue);
                 IxremexAssignedCamera.Preset.FrameWidth = new FrameWidthProperty(IxremexAssignedCamera.Preset.FrameWidth.MinValue, AppliedPreset.FrameWidth, IxremexAssignedCamera.Preset.FrameWidth.MaxValue);
                 IxremexAssignedCamera.Preset.FrameHeight = new FrameHeightProperty(IxremexAssignedCamera.Preset.FrameHeight.MinValue, AppliedPreset.FrameHeight, IxremexAssignedCamera.Preset.FrameHeight.MaxValue);
 

@@ -154,11 +154,9 @@ namespace Ixremex.UI.Wpf.ViewModels
                 {
                     Filter = SelectedMediaType.FileFilter
                 };
-                var showResult = openFileDialog.ShowDialog();
-                if (showResult.GetValueOrDefault())
+                if (openFileDialog.ShowDialog().GetValueOrDefault())
                 {
-                    var filePath = openFileDialog.FileName;
-                    MediaResourcePath = filePath;
+                    MediaResourcePath = openFileDialog.FileName;
                 }
                 else
                 {
@@ -216,9 +214,9 @@ namespace Ixremex.UI.Wpf.ViewModels
                     Extension = Path.GetExtension(MediaResourcePath)
                 };
                 
-                var (IsSuccess, ResultMessage) = MediaResourceStore.AddOrUpdateMediaResource(mediaResource);
+                var (isSuccess, resultMessage) = MediaResourceStore.AddOrUpdateMediaResource(mediaResource);
 
-                if (IsSuccess)
+                if (isSuccess)
                 {
                     // The window is closed before the callback is awaited, so the callback runs
                     // with the dialog already gone. On failure the dialog stays open and shows the
@@ -233,7 +231,7 @@ namespace Ixremex.UI.Wpf.ViewModels
                 }
                 else
                 {
-                    ValidationMessage = ResultMessage;
+                    ValidationMessage = resultMessage;
                 }
             });
         }

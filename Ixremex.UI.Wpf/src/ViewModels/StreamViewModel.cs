@@ -129,29 +129,29 @@ namespace Ixremex.UI.Wpf.ViewModels
                 _splitScreenEnabled = value;
                 if (_splitScreenEnabled)
                 {
-                    MainStreamAspectRation = "9:16";
+                    MainStreamAspectRatio = "9:16";
                 }
                 else
                 {
-                    MainStreamAspectRation = "16:9";
+                    MainStreamAspectRatio = "16:9";
                 }
                 OnPropertyChanged(nameof(SplitScreenSecondPreviewLength));  
             }
         }
 
-        private string _mainStreamAspectRation = "16:9";
+        private string _mainStreamAspectRatio = "16:9";
 
         /// <summary>
         /// Unlike most setters here, this one notifies only when the text actually changes. Setting
         /// the same ratio twice raises nothing.
         /// </summary>
-        public string MainStreamAspectRation
+        public string MainStreamAspectRatio
         {
-            get { return _mainStreamAspectRation; }
+            get { return _mainStreamAspectRatio; }
             set {
-                if (_mainStreamAspectRation != value) { 
-                    _mainStreamAspectRation = value; 
-                    OnPropertyChanged(nameof(MainStreamAspectRation));
+                if (_mainStreamAspectRatio != value) { 
+                    _mainStreamAspectRatio = value; 
+                    OnPropertyChanged(nameof(MainStreamAspectRatio));
                 }
             }
         }

@@ -116,7 +116,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
             // enumeration.
             PromptGroups = decisionGroups.Select(promptGroup =>
             {
-                var promptGroupModel = new PromptGroupCardViewModel(promptGroup.Id,
+                return new PromptGroupCardViewModel(promptGroup.Id,
                     promptGroup.Name,
                     new AsyncCommand(async args =>
                     {
@@ -156,8 +156,6 @@ namespace Ixremex.UI.Wpf.ViewModels.Pages
                         return Task.CompletedTask;
                     })
                 );
-
-                return promptGroupModel;
             }).ToList();
 
             // Every reload selects the first group, whichever group was selected before.

@@ -197,8 +197,8 @@ public class ScenesManagerViewModel : System.ComponentModel.INotifyPropertyChang
                 new AsyncCommand(_ =>
                 {
                     // onEdit
-                    var mediaResourceEdit = new SceneEdit(s.Id, async () => { await LoadScenes(); });
-                    mediaResourceEdit.ShowDialog();
+                    var sceneEdit = new SceneEdit(s.Id, async () => { await LoadScenes(); });
+                    sceneEdit.ShowDialog();
                     return Task.CompletedTask;
                 }), new AsyncCommand(_ =>
 

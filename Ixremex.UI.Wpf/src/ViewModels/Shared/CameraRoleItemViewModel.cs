@@ -28,7 +28,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Shared
 		/// <summary>
 		/// Each read builds a new placeholder, so two reads never return the same reference.
 		/// </summary>
-		public static CameraRoleItemViewModel IsEmpty => new CameraRoleItemViewModel();
+		public static CameraRoleItemViewModel Empty => new CameraRoleItemViewModel();
 		private CameraRoleItemViewModel()
 		{
 			this._isEmpty = true;

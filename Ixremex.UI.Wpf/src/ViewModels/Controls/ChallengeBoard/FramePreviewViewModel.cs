@@ -292,9 +292,7 @@ namespace Ixremex.UI.Wpf.ViewModels.Controls.ChallengeBoard
             }
             else
             {
-                var rotatedFrame = RotateBitmapSource(frameToPreview, ImageRotationDegrees);
-
-                FrameToPreview = rotatedFrame;
+                FrameToPreview = RotateBitmapSource(frameToPreview, ImageRotationDegrees);
             }            
             
             OnPropertyChanged(nameof(FrameToPreview));
