@@ -4,7 +4,7 @@ using Ixremex.UI.Wpf.Abstraction;
 using LicenseManager = Ixremex.Application.License.LicenseManager;
 using System;
 using System.Linq;
-using Ixremex.UI.Wpf.Helpers.YourNamespace;
+using Ixremex.UI.Wpf.Helpers;
 using System.Windows;
 using System.Windows.Input;
 using Ixremex.Application.Providers;

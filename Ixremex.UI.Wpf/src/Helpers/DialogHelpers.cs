@@ -2,7 +2,7 @@ using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using System;
 
-namespace Ixremex.UI.Wpf.Helpers.YourNamespace
+namespace Ixremex.UI.Wpf.Helpers
 {
     public static class DialogHelpers
     {
