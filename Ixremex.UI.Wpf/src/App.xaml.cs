@@ -79,8 +79,8 @@ namespace Ixremex.UI.Wpf
             var bytes = System.Text.Encoding.UTF8.GetBytes(encodedJson);
 
 
-            var fileDirectory = Path.Combine(appDataDir, ixremexDir, challengeDir, logFileDir, fileName);
-            System.IO.File.WriteAllBytes(fileDirectory, bytes);
+            var filePath = Path.Combine(appDataDir, ixremexDir, challengeDir, logFileDir, fileName);
+            System.IO.File.WriteAllBytes(filePath, bytes);
         }
 
 
@@ -90,7 +90,7 @@ namespace Ixremex.UI.Wpf
         private void LogError(Exception exception)
         {
             
-            var messageBoxResult = MessageBox.Show("Unknown error occured", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            MessageBox.Show("Unknown error occured", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             
             var deviceTimeStamp = DateTime.UtcNow;
             

@@ -57,7 +57,7 @@ namespace Ixremex.UI.Wpf.Controls.Maintenance
 
             // Needs only used and total. Rounds to a whole percent, midpoint to even: 37.4 of 120
             // GB is 31.17, shown as 31; an exact 62.5 gives 62.
-            PercentageUsed = usedSpaceGB.HasValue && totalSpaceGB.HasValue ? (double?)Math.Round((usedSpaceGB / totalSpaceGB) * 100.0 ?? 0.0, 0) : null;
+            PercentageUsed = usedSpaceGB.HasValue && totalSpaceGB.HasValue ? Math.Round((usedSpaceGB / totalSpaceGB) * 100.0 ?? 0.0, 0) : null;
             PercentageUsedLabel = $"{PercentageUsed}%";
             // Always the opposite of SpaceIndicatorVisibility, so both must test the same three
             // values.

@@ -117,7 +117,7 @@ namespace Ixremex.UI.Wpf.Controls.Maintenance
                 return new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF909090"));
             }
         }
-        public PhysicalDriveCardModel(string model, string driveType, string serialNumber, int? currentTemperature, int? warningCompTempThreshold, int? criticalCompTempThreshold, string smartOverallHealthTestResult, int? condition, int? sensor1Temperature, int? sensor2Temperature)
+        public PhysicalDriveCardModel(string model, string driveType, string serialNumber, int? currentTemperature, int? warningCompTempThreshold, int? criticalCompTempThreshold, string smartOverallHealthTestResult, int? percentageUsed, int? sensor1Temperature, int? sensor2Temperature)
         {
             _sensor1Temperature = sensor1Temperature;
             _sensor2Temperature = sensor2Temperature;
@@ -126,7 +126,7 @@ namespace Ixremex.UI.Wpf.Controls.Maintenance
             _criticalTemperature = criticalCompTempThreshold;
             // The input is inverted: 30 is kept as 70 and shown as "70%" by the Condition label,
             // which repeats the same subtraction.
-            _condition = condition == null ? null : (int?)(100 - condition.Value);
+            _condition = percentageUsed == null ? null : 100 - percentageUsed.Value;
 
             const string deg = "°";
             const string C = "C";
@@ -141,7 +141,7 @@ namespace Ixremex.UI.Wpf.Controls.Maintenance
             WarningCompTempThresholdLabel = warningCompTempThreshold.HasValue == false ? "Unknown" : $"{warningCompTempThreshold}{deg}{C}";
             CriticalCompTempThresholdLabel = criticalCompTempThreshold.HasValue == false ? "Unknown" : $"{criticalCompTempThreshold}{deg}{C}";
             SmartOverallHealthTestResult = smartOverallHealthTestResult;
-            Condition = condition.HasValue ? $"{100 - condition.Value}%" : "Unknown";
+            Condition = percentageUsed.HasValue ? $"{100 - percentageUsed.Value}%" : "Unknown";
         }
     }
 }

@@ -27,8 +27,8 @@ public class TimeAxis : INotifyPropertyChanged
         _axisLengthSeconds = axisLengthSeconds;
         _markers = new List<Marker>();
         _passedTimestamps = new Queue<ReTimestamp>(axisLengthSeconds);
-        // Created disarmed, since -1 is Timeout.Infinite; Start arms it.
-        _axisTimer = new Timer(UpdateAxis, null, -1, -1);
+        // Created disarmed; Start arms it.
+        _axisTimer = new Timer(UpdateAxis, null, Timeout.Infinite, Timeout.Infinite);
         Loader = new AxisLoader(0, _axisLengthSeconds);
 
         // The view pushes its width through this action. The width turns marker proportions into
@@ -150,10 +150,10 @@ public class TimeAxis : INotifyPropertyChanged
         {
             if (timestamp.EqualsBySeconds(marker.Timestamp))
             {
-                var millisecondsErrorMarginFromActualSecond = marker.Timestamp.AsMilliseconds % 1000;
+                var millisecondsIntoSecond = marker.Timestamp.AsMilliseconds % 1000;
                 // Uses the slot index, not elapsed time, so a skipped second shifts later markers
                 // left.
-                return ((secondIndex * 1000) + millisecondsErrorMarginFromActualSecond) / (_axisLengthSeconds * 1000.0f);
+                return ((secondIndex * 1000) + millisecondsIntoSecond) / (_axisLengthSeconds * 1000.0f);
             }
             secondIndex++;
         }

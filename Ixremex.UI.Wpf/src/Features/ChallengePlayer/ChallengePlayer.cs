@@ -70,41 +70,40 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
     /// </summary>
     public (ReTimestamp[] timestamps, bool hasAnyFrame) CountChallengeSecondsRange()
     {
-        var orderedMarkerSeconds = _timeAxis.PassedTimestamps
+        var orderedSeconds = _timeAxis.PassedTimestamps
             .Select(ts => ts.AsSeconds)
             .Distinct()
-            .Select(ts => ts)
             .OrderBy(ts => ts)
             .ToList();
 
-        if (!orderedMarkerSeconds.Any())
+        if (!orderedSeconds.Any())
         {
             return (timestamps: Array.Empty<ReTimestamp>(), hasAnyFrame: false);
         }
 
-        var orderedMarkerRangeValues = new List<ReTimestamp>();
+        var secondsInRange = new List<ReTimestamp>();
         int maxLeftItems = 5;
         int maxRightItems = 4;
 
-        long currentSecondIndex = _millisecondsAxis[(int)SelectedIndex] / 1000;
-        int currentMarkerIndex = orderedMarkerSeconds.IndexOf(currentSecondIndex);
+        long currentSecond = _millisecondsAxis[(int)SelectedIndex] / 1000;
+        int currentSecondIndex = orderedSeconds.IndexOf(currentSecond);
         // The current second is not among the recorded seconds, so there is no range.
-        if (currentMarkerIndex == -1)
+        if (currentSecondIndex == -1)
         {
             return (timestamps: Array.Empty<ReTimestamp>(), hasAnyFrame: false);
         }
 
-        for (int i = currentMarkerIndex; i >= 0 && maxLeftItems > 0; i--, maxLeftItems--)
+        for (int i = currentSecondIndex; i >= 0 && maxLeftItems > 0; i--, maxLeftItems--)
         {
-            orderedMarkerRangeValues.Add(ReTimestamp.FromMilliseconds(orderedMarkerSeconds[i] * 1000));
+            secondsInRange.Add(ReTimestamp.FromMilliseconds(orderedSeconds[i] * 1000));
         }
 
-        for (int i = currentMarkerIndex + 1; i < orderedMarkerSeconds.Count && maxRightItems > 0; i++, maxRightItems--)
+        for (int i = currentSecondIndex + 1; i < orderedSeconds.Count && maxRightItems > 0; i++, maxRightItems--)
         {
-            orderedMarkerRangeValues.Add(ReTimestamp.FromMilliseconds(orderedMarkerSeconds[i] * 1000));
+            secondsInRange.Add(ReTimestamp.FromMilliseconds(orderedSeconds[i] * 1000));
         }
 
-        return (timestamps: orderedMarkerRangeValues
+        return (timestamps: secondsInRange
              .OrderBy(o => o.AsSeconds).ToArray(), hasAnyFrame: true);
     }
 
@@ -245,7 +244,6 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
             .PassedTimestamps
             .Select(ts => ts.AsSeconds)
             .Distinct()
-            .Select(ts => ts)
             .OrderBy(ts => ts)
             .ToArray();
 
@@ -268,7 +266,7 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
         }
     }
 
-    private long SetPlayerPosition()
+    private long GetInitialPlayerPosition()
     {
         if (!_timeAxis.AxisMarkers.Any())
         {
@@ -309,7 +307,7 @@ public sealed class ChallengePlayer : INotifyPropertyChanged
             // positioning looks milliseconds up in it. Playback starts at the newest marker, or at
             // the end.
             InitTimestampAxis();
-            SelectedIndex = SetPlayerPosition();
+            SelectedIndex = GetInitialPlayerPosition();
             Visibility = Visibility.Visible;
             OnPropertyChanged(nameof(SelectedIndex));
         }

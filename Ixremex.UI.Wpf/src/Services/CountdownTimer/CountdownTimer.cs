@@ -14,7 +14,7 @@ namespace Ixremex.UI.Wpf.Services.CountdownTimer
             // Detaching first keeps repeated calls from adding Tick twice and running the action
             // more than once.
             _dispatcherTimer.Tick -= Tick;
-            _dispatcherTimer.Tick += new EventHandler(Tick);
+            _dispatcherTimer.Tick += Tick;
             _dispatcherTimer.Interval = new TimeSpan(0, 0, seconds);
             _dispatcherTimer.Start();
             // The task completes at once, not when the action runs.
